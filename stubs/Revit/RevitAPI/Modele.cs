@@ -1,0 +1,72 @@
+// Remplaçant de l'API Revit (hôte absent de ces machines) : lecture d'un modèle écrit en JSON simple.
+//   { "titre": "...", "chemin": "C:\\...\\Projet.rvt", "vueActive": 10, "selection": [12, 13],
+//     "elements": [ { "id": 1, "classe": "Level", "nom": "RDC", "elevation": 0 }, ... ] }
+// Chaque élément nomme sa classe de l'API ; les clés communes sont lues ici (nom, categorie, niveau,
+// type, vue, uniqueId, parametres), les autres par la classe elle-même (Element.Lit).
+// Longueurs et coordonnées en pieds, l'unité interne de Revit.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace Autodesk.Revit.DB
+{
+  internal static class Modele
+  {
+    static readonly Dictionary<string, Type> classes = typeof(Element).Assembly.GetTypes()
+      .Where(t => typeof(Element).IsAssignableFrom(t) && !t.IsAbstract).ToDictionary(t => t.Name);
+
+    internal static Document Lit(ApplicationServices.Application application, string chemin)
+    {
+      var racine = JObject.Parse(File.ReadAllText(chemin));
+      var doc = new Document(application, (string)racine["titre"] ?? Path.GetFileNameWithoutExtension(chemin), (string)racine["chemin"] ?? chemin);
+      doc.dossierModele = Path.GetDirectoryName(Path.GetFullPath(chemin));
+      var lus = new List<KeyValuePair<Element, JObject>>();
+      foreach (JObject o in racine["elements"] ?? new JArray())
+      {
+        Type t;
+        if (!classes.TryGetValue((string)o["classe"], out t)) throw new InvalidDataException("Classe d'élément inconnue : " + o["classe"]);
+        var e = (Element)Activator.CreateInstance(t, true);
+        doc.Ajoute(e, (int?)o["id"] ?? 0);
+        lus.Add(new KeyValuePair<Element, JObject>(e, o));
+      }
+      // les références entre éléments sont lues une fois tous les éléments rangés
+      foreach (var kv in lus) LitCommun(kv.Key, kv.Value);
+      foreach (var kv in lus) kv.Key.Lit(kv.Value);
+      doc.vueActive = doc.GetElement(Id(racine["vueActive"])) as View;
+      doc.selection = (racine["selection"] ?? new JArray()).Select(Id).ToList();
+      return doc;
+    }
+
+    internal static ElementId Id(JToken t) { return t == null || t.Type == JTokenType.Null ? ElementId.InvalidElementId : new ElementId((int)t); }
+
+    static void LitCommun(Element e, JObject o)
+    {
+      if (o["nom"] != null) e.nom = (string)o["nom"];
+      if (o["uniqueId"] != null) e.uniqueId = (string)o["uniqueId"];
+      if (o["categorie"] != null) e.categorieId = new ElementId((BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), (string)o["categorie"]));
+      if (o["niveau"] != null) e.niveauId = Id(o["niveau"]);
+      if (o["type"] != null) e.typeId = Id(o["type"]);
+      if (o["vue"] != null) e.vueProprietaireId = Id(o["vue"]);
+      var parametres = o["parametres"] as JObject;
+      if (parametres == null) return;
+      foreach (var p in parametres.Properties())
+      {
+        // "Nom": valeur, ou "Nom": { "valeur": ..., "type": "Length" }
+        var detail = p.Value as JObject;
+        var valeur = detail != null && detail["id"] == null ? detail["valeur"] : p.Value;
+        var typeParam = detail != null && detail["type"] != null ? (ParameterType)Enum.Parse(typeof(ParameterType), (string)detail["type"]) : ParameterType.Invalid;
+        StorageType stockage;
+        object v;
+        if (valeur is JObject) { stockage = StorageType.ElementId; v = Id(valeur["id"]); }
+        else if (valeur.Type == JTokenType.Integer && typeParam != ParameterType.Length) { stockage = StorageType.Integer; v = (int)valeur; }
+        else if (valeur.Type == JTokenType.Float || valeur.Type == JTokenType.Integer) { stockage = StorageType.Double; v = (double)valeur; }
+        else { stockage = StorageType.String; v = (string)valeur; }
+        BuiltInParameter bip;
+        if (!Enum.TryParse(p.Name, out bip)) bip = BuiltInParameter.INVALID;
+        e.AjouteParametre(new InternalDefinition(p.Name, bip, stockage, typeParam), v);
+      }
+    }
+  }
+}

@@ -1,0 +1,66 @@
+// Aide des essais : mène les fenêtres modales que le code ouvre (boîtes de message comprises), sous Xvfb.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+static class Fenetres
+{
+  /// <summary>
+  /// Exécute l'action ; chaque fenêtre qui s'ouvre pendant ce temps est passée à 'reponse', qui la
+  /// remplit et la ferme. Rend ce que l'action rend.
+  /// </summary>
+  public static T Pendant<T>(Func<T> action, Action<Form> reponse)
+  {
+    Form traitee = null;
+    var minuterie = new Timer { Interval = 50 };
+    minuterie.Tick += (s, e) =>
+    {
+      var devant = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+      if (devant == null || devant == traitee) return;
+      traitee = devant;
+      reponse(devant);
+    };
+    minuterie.Start();
+    try { return action(); }
+    finally { minuterie.Stop(); minuterie.Dispose(); }
+  }
+
+  /// <summary>"Titre : texte" d'une boîte de message, le titre seul pour une autre fenêtre.</summary>
+  public static string Texte(Form f)
+  {
+    var champ = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+    return champ == null ? f.Text : f.Text + " : " + champ.GetValue(f);
+  }
+
+  /// <summary>Clique le bouton qui porte ce nom ou ce texte.</summary>
+  public static void Clique(Control parent, string nomOuTexte)
+  {
+    var bouton = Tous(parent).OfType<Button>().First(b => b.Name == nomOuTexte || b.Text == nomOuTexte);
+    bouton.PerformClick();
+  }
+
+  public static IEnumerable<Control> Tous(Control parent)
+  {
+    foreach (Control c in parent.Controls)
+    {
+      yield return c;
+      foreach (var d in Tous(c)) yield return d;
+    }
+  }
+
+  /// <summary>Le dossier du dépôt, où se trouvent la solution et les modèles d'exemple.</summary>
+  public static string Depot
+  {
+    get
+    {
+      var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+      while (!File.Exists(Path.Combine(d.FullName, "RalneFen.slnx"))) d = d.Parent;
+      return d.FullName;
+    }
+  }
+}
