@@ -40,6 +40,7 @@ namespace RalmeRen
                 newLineStyle = ((ItemLS)viewUI.cb_lt.SelectedItem).Value;
                 newRegionType = ((ItemFRT)viewUI.cb_frt.SelectedItem).Value;
                 newFilterId = ((ItemTS)viewUI.cb_txt.SelectedItem).Value;
+                UTILS_doc.sma.prefixeFP = viewUI.tb_prefix.Text;
             }
             else { return Autodesk.Revit.UI.Result.Cancelled; }
 

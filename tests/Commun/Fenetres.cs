@@ -23,7 +23,8 @@ static class Fenetres
       var devant = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
       if (devant == null || devant == traitee) return;
       traitee = devant;
-      reponse(devant);
+      // hors du battement de la minuterie, pour qu'une fenêtre ouverte par la réponse soit menée à son tour
+      devant.BeginInvoke(new Action(() => reponse(devant)));
     };
     minuterie.Start();
     try { return action(); }
@@ -42,6 +43,13 @@ static class Fenetres
   {
     var bouton = Tous(parent).OfType<Button>().First(b => b.Name == nomOuTexte || b.Text == nomOuTexte);
     bouton.PerformClick();
+  }
+
+  /// <summary>Dans une boîte d'enregistrement ou d'ouverture de fichier, choisit ce fichier et valide.</summary>
+  public static void ChoisitFichier(Form boite, string chemin)
+  {
+    Tous(boite).OfType<ComboBox>().ElementAt(1).Text = chemin;
+    Tous(boite).OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
   }
 
   public static IEnumerable<Control> Tous(Control parent)

@@ -13,6 +13,7 @@ namespace Autodesk.Revit.ApplicationServices
     public Application() { Language = LanguageType.French; }
     public LanguageType Language { get; set; }
     public double ShortCurveTolerance { get { return 1.0 / 256.0; } }
+    public Creation.Application Create { get { return new Creation.Application(); } }
 
     /// <summary>Ouvre un modèle écrit en JSON (voir stubs/Revit/samples).</summary>
     public Document OpenDocumentFile(string chemin)
@@ -21,6 +22,15 @@ namespace Autodesk.Revit.ApplicationServices
       documents.Add(doc);
       return doc;
     }
+  }
+}
+
+namespace Autodesk.Revit.Creation
+{
+  public class Application
+  {
+    internal Application() { }
+    public Options NewGeometryOptions() { return new Options(); }
   }
 }
 

@@ -20,8 +20,11 @@ namespace Autodesk.Revit.DB
     internal View vueActive;
     internal List<ElementId> selection = new List<ElementId>();
 
+    internal static readonly List<Document> ouverts = new List<Document>();
+
     internal Document(ApplicationServices.Application application, string titre, string chemin)
     {
+      ouverts.Add(this);
       Application = application;
       Title = titre;
       PathName = chemin ?? "";

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Autodesk.Revit.DB.ExtensibleStorage;
 
 namespace Autodesk.Revit.DB
 {
@@ -18,6 +19,7 @@ namespace Autodesk.Revit.DB
     internal bool epingle;
     internal List<Definition> definitions = new List<Definition>();
     internal Dictionary<Definition, object> valeurs = new Dictionary<Definition, object>();
+    internal Dictionary<Guid, Entity> entites = new Dictionary<Guid, Entity>();
 
     public Document Document { get; internal set; }
     public ElementId Id { get; internal set; }
@@ -72,6 +74,19 @@ namespace Autodesk.Revit.DB
       return new Parameter(this, definition);
     }
 
+    // ---- Stockage étendu ----
+    public Entity GetEntity(Schema schema)
+    {
+      Entity e;
+      return schema != null && entites.TryGetValue(schema.GUID, out e) ? e.Copie() : new Entity();
+    }
+    public void SetEntity(Entity entite) { Modifie(); entites[entite.Schema.GUID] = entite.Copie(); }
+
+    // ---- Géométrie, construite par chaque classe depuis son contour ----
+    public virtual BoundingBoxXYZ get_BoundingBox(View vue) { return null; }
+    public GeometryElement get_Geometry(Options options) { return Geometrie(options); }
+    internal virtual GeometryElement Geometrie(Options options) { return null; }
+
     /// <summary>Lit dans le modèle JSON ce qui est propre à la classe (voir Modele.cs).</summary>
     internal virtual void Lit(Newtonsoft.Json.Linq.JObject o) { }
 
@@ -85,6 +100,7 @@ namespace Autodesk.Revit.DB
         valeurs.TryGetValue(d, out v);
         morceaux.Add(d.Name + "=" + Convert.ToString(v is ElementId ? v.ToString() : v, System.Globalization.CultureInfo.InvariantCulture));
       }
+      foreach (var e in entites.Values) morceaux.Add(e.Schema.SchemaName + "{" + e.Decrit() + "}");
       return string.Join(" ", morceaux);
     }
   }

@@ -22,6 +22,10 @@ namespace Autodesk.Revit.DB
       var racine = JObject.Parse(File.ReadAllText(chemin));
       var doc = new Document(application, (string)racine["titre"] ?? Path.GetFileNameWithoutExtension(chemin), (string)racine["chemin"] ?? chemin);
       doc.dossierModele = Path.GetDirectoryName(Path.GetFullPath(chemin));
+      // "schemas": [ { "guid": "...", "nom": "...", "vendeur": "...", "champs": { "FP": "Boolean" } } ]
+      foreach (JObject sc in racine["schemas"] ?? new JArray())
+        ExtensibleStorage.Schema.Enregistre(new ExtensibleStorage.Schema(Guid.Parse((string)sc["guid"]), (string)sc["nom"], (string)sc["vendeur"],
+          ((JObject)sc["champs"]).Properties().Select(c => new KeyValuePair<string, Type>(c.Name, Type.GetType("System." + (string)c.Value)))));
       var lus = new List<KeyValuePair<Element, JObject>>();
       foreach (JObject o in racine["elements"] ?? new JArray())
       {
@@ -39,6 +43,12 @@ namespace Autodesk.Revit.DB
       return doc;
     }
 
+    internal static XYZ Point(JToken t) { return new XYZ((double)t[0], (double)t[1], t.Count() > 2 ? (double)t[2] : 0); }
+    /// <summary>Boucle fermée de segments : [[x, y], [x, y], ...] (z facultatif).</summary>
+    internal static CurveLoop Boucle(JToken t) { return CurveLoop.DePoints(t.Select(Point).ToList()); }
+    /// <summary>Contour de plusieurs boucles : la première extérieure, les autres des trous.</summary>
+    internal static List<CurveLoop> Boucles(JToken t) { return t == null ? new List<CurveLoop>() : t.Select(Boucle).ToList(); }
+
     internal static ElementId Id(JToken t) { return t == null || t.Type == JTokenType.Null ? ElementId.InvalidElementId : new ElementId((int)t); }
 
     static void LitCommun(Element e, JObject o)
@@ -49,6 +59,14 @@ namespace Autodesk.Revit.DB
       if (o["niveau"] != null) e.niveauId = Id(o["niveau"]);
       if (o["type"] != null) e.typeId = Id(o["type"]);
       if (o["vue"] != null) e.vueProprietaireId = Id(o["vue"]);
+      // "stockage": { "<guid du schéma>": { "champ": valeur } }
+      foreach (var st in (o["stockage"] as JObject ?? new JObject()).Properties())
+      {
+        var schema = ExtensibleStorage.Schema.Lookup(Guid.Parse(st.Name));
+        var entite = new ExtensibleStorage.Entity(schema);
+        foreach (var champ in ((JObject)st.Value).Properties()) entite.valeurs[champ.Name] = champ.Value.ToObject(schema.GetField(champ.Name).ValueType);
+        e.entites[schema.GUID] = entite;
+      }
       var parametres = o["parametres"] as JObject;
       if (parametres == null) return;
       foreach (var p in parametres.Properties())

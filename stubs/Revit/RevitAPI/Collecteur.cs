@@ -1,0 +1,46 @@
+// Remplaçant de l'API Revit (hôte absent de ces machines) : le collecteur d'éléments et ses filtres,
+// qui répondent d'après ce que le document range.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+  public abstract class ElementFilter
+  {
+    internal abstract bool Passe(Element e);
+  }
+
+  public class FilteredElementCollector : IEnumerable<Element>
+  {
+    readonly Document document;
+    readonly List<Func<Element, bool>> filtres = new List<Func<Element, bool>>();
+
+    public FilteredElementCollector(Document document) { this.document = document; }
+    /// <summary>Les éléments visibles dans la vue : ceux qu'elle possède, et les éléments du modèle qu'elle montre.</summary>
+    public FilteredElementCollector(Document document, ElementId vueId) : this(document)
+    {
+      var vue = (View)document.GetElement(vueId);
+      filtres.Add(vue.Montre);
+    }
+
+    FilteredElementCollector Ajoute(Func<Element, bool> f) { filtres.Add(f); return this; }
+    public FilteredElementCollector OfClass(Type type) { return Ajoute(type.IsInstanceOfType); }
+    public FilteredElementCollector OfCategory(BuiltInCategory categorie) { var id = new ElementId(categorie); return Ajoute(e => e.categorieId == id); }
+    public FilteredElementCollector OfCategoryId(ElementId id) { return Ajoute(e => e.categorieId == id); }
+    public FilteredElementCollector WhereElementIsNotElementType() { return Ajoute(e => !(e is ElementType)); }
+    public FilteredElementCollector WhereElementIsElementType() { return Ajoute(e => e is ElementType); }
+    public FilteredElementCollector OwnedByView(ElementId vueId) { return Ajoute(e => e.vueProprietaireId == vueId); }
+    public FilteredElementCollector WherePasses(ElementFilter filtre) { return Ajoute(filtre.Passe); }
+
+    public IList<Element> ToElements() { return this.ToList(); }
+    public ICollection<ElementId> ToElementIds() { return this.Select(e => e.Id).ToList(); }
+    public Element FirstElement() { return this.FirstOrDefault(); }
+    public int GetElementCount() { return this.Count(); }
+    public IEnumerator<Element> GetEnumerator()
+    {
+      return document.elements.Values.ToList().Where(e => filtres.All(f => f(e))).GetEnumerator();
+    }
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+  }
+}
