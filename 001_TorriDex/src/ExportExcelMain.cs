@@ -8,9 +8,6 @@ using System.Drawing.Imaging;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-
-using SecuredInterface;
-using SecuredInterface.MyEventArgs;
 #endregion
 
 // Ici regroupper les diférents objets permettant d'exporter des données vers Excel.

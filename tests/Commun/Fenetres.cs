@@ -45,9 +45,17 @@ static class Fenetres
     bouton.PerformClick();
   }
 
-  /// <summary>Dans une boîte d'enregistrement ou d'ouverture de fichier, choisit ce fichier et valide.</summary>
+  /// <summary>
+  /// Dans une boîte d'enregistrement ou d'ouverture de fichier, choisit ce fichier et valide ;
+  /// à la question qui suit (remplacer le fichier existant ?), répond oui.
+  /// </summary>
   public static void ChoisitFichier(Form boite, string chemin)
   {
+    if (boite.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic) != null)
+    {
+      Tous(boite).OfType<Button>().First(b => b.Text == "Yes" || b.Text == "OK").PerformClick();
+      return;
+    }
     Tous(boite).OfType<ComboBox>().ElementAt(1).Text = chemin;
     Tous(boite).OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
   }

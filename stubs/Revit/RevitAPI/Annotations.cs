@@ -6,8 +6,19 @@ using Newtonsoft.Json.Linq;
 
 namespace Autodesk.Revit.DB
 {
+  public class Color
+  {
+    public Color(byte rouge, byte vert, byte bleu) { Red = rouge; Green = vert; Blue = bleu; }
+    public byte Red { get; private set; }
+    public byte Green { get; private set; }
+    public byte Blue { get; private set; }
+  }
+
   /// <summary>Style graphique ; ceux de la catégorie Lignes sont les styles de ligne.</summary>
-  public class GraphicsStyle : Element { }
+  public class GraphicsStyle : Element
+  {
+    public Category GraphicsStyleCategory { get { return Category; } }
+  }
 
   public class FilledRegionType : ElementType { }
 
@@ -22,7 +33,13 @@ namespace Autodesk.Revit.DB
     public Curve GeometryCurve { get { return courbe; } }
     public Element LineStyle { get { return Document.GetElement(styleId); } set { Modifie(); styleId = value.Id; } }
     internal override bool DependDe(ElementId id) { return base.DependDe(id) || regionId == id; }
-    internal override string Decrit() { return base.Decrit() + " style=" + (LineStyle == null ? "" : LineStyle.Name); }
+    internal override string Decrit() { return base.Decrit() + " style=" + (LineStyle == null ? "" : LineStyle.Name) + " " + courbe.GetEndPoint(0) + "-" + courbe.GetEndPoint(1); }
+  }
+
+  /// <summary>Ligne de détail tracée dans une vue.</summary>
+  public class DetailCurve : CurveElement
+  {
+    internal DetailCurve() { categorieId = new ElementId(BuiltInCategory.OST_Lines); }
   }
 
   public class FilledRegion : Element
@@ -57,6 +74,7 @@ namespace Autodesk.Revit.DB
   public class TextNoteOptions
   {
     public TextNoteOptions() { TypeId = ElementId.InvalidElementId; }
+    public TextNoteOptions(ElementId typeId) { TypeId = typeId; }
     public ElementId TypeId { get; set; }
     public HorizontalTextAlignment HorizontalAlignment { get; set; }
   }
@@ -69,6 +87,7 @@ namespace Autodesk.Revit.DB
     internal TextNote() { categorieId = new ElementId(BuiltInCategory.OST_TextNotes); }
     public string Text { get { return texte; } set { Modifie(); texte = value; } }
     public XYZ Coord { get { return position; } }
+    public TextNoteType TextNoteType { get { return Document.GetElement(typeId) as TextNoteType; } }
     public HorizontalTextAlignment HorizontalAlignment { get { return alignement; } }
     public static TextNote Create(Document doc, ElementId vueId, XYZ position, string texte, TextNoteOptions options)
     {

@@ -44,3 +44,20 @@ namespace Autodesk.Revit.DB
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
   }
 }
+
+namespace Autodesk.Revit.DB
+{
+  public class ElementIsElementTypeFilter : ElementFilter
+  {
+    readonly bool inverse;
+    public ElementIsElementTypeFilter(bool inverse = false) { this.inverse = inverse; }
+    internal override bool Passe(Element e) { return (e is ElementType) != inverse; }
+  }
+
+  public class LogicalOrFilter : ElementFilter
+  {
+    readonly ElementFilter a, b;
+    public LogicalOrFilter(ElementFilter a, ElementFilter b) { this.a = a; this.b = b; }
+    internal override bool Passe(Element e) { return a.Passe(e) || b.Passe(e); }
+  }
+}

@@ -10,7 +10,7 @@ using System.Text;
 
 namespace Autodesk.Revit.DB
 {
-  public class Document : IDisposable
+  public partial class Document : IDisposable
   {
     internal readonly SortedDictionary<int, Element> elements = new SortedDictionary<int, Element>();
     internal int prochainId = 1;
@@ -41,6 +41,7 @@ namespace Autodesk.Revit.DB
     public Settings Settings { get; private set; }
     public ProjectInfo ProjectInformation { get { return elements.Values.OfType<ProjectInfo>().FirstOrDefault(); } }
     public View ActiveView { get { return vueActive; } }
+    public Creation.Document Create { get { return new Creation.Document(this); } }
     public bool IsModifiable { get { return transactionsOuvertes > 0; } }
     public void Dispose() { }
 

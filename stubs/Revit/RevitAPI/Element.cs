@@ -32,6 +32,7 @@ namespace Autodesk.Revit.DB
     public virtual void ChangeTypeId(ElementId id) { Modifie(); typeId = id; }
     public bool Pinned { get { return epingle; } set { Modifie(); epingle = value; } }
     public bool IsValidObject { get { return Document != null && Document.GetElement(Id) == this; } }
+    public virtual Location Location { get { return null; } }
     public void Dispose() { }
 
     /// <summary>Ce qui part avec l'élément supprimé : ce que possède sa vue, les occurrences de son type.</summary>
@@ -108,7 +109,18 @@ namespace Autodesk.Revit.DB
   public class ElementType : Element
   {
     internal string nomFamille = "";
-    public string FamilyName { get { return nomFamille; } }
+    public virtual string FamilyName { get { return nomFamille; } }
+    /// <summary>Tout type porte son code d'assemblage, sa description et ses commentaires, vides par défaut.</summary>
+    internal ElementType()
+    {
+      AjouteParametre(new InternalDefinition("Code d'assemblage", BuiltInParameter.ALL_MODEL_CODE, StorageType.String), "");
+      AjouteParametre(new InternalDefinition("Description", BuiltInParameter.ALL_MODEL_DESCRIPTION, StorageType.String), "");
+      AjouteParametre(new InternalDefinition("Commentaires du type", BuiltInParameter.ALL_MODEL_TYPE_COMMENTS, StorageType.String), "");
+    }
+    internal override void Lit(Newtonsoft.Json.Linq.JObject o)
+    {
+      if (o["famille"] != null && o["famille"].Type == Newtonsoft.Json.Linq.JTokenType.String) nomFamille = (string)o["famille"];
+    }
   }
 
   public class Category
@@ -117,6 +129,7 @@ namespace Autodesk.Revit.DB
     public ElementId Id { get; private set; }
     public string Name { get; internal set; }
     public CategoryType CategoryType { get; private set; }
+    public Color LineColor { get; set; }
   }
 
   public class Categories : IEnumerable<Category>

@@ -93,12 +93,40 @@ namespace Autodesk.Revit.DB
 
   public abstract class GeometryObject { }
 
+  public enum SetComparisonResult { Disjoint = 2, Overlap = 4, Subset = 8, Superset = 16, Equal = 64 }
+
+  public class IntersectionResult
+  {
+    internal IntersectionResult(XYZ point, double distance, double parametre) { XYZPoint = point; Distance = distance; Parameter = parametre; }
+    public XYZ XYZPoint { get; private set; }
+    public double Distance { get; private set; }
+    public double Parameter { get; private set; }
+  }
+
+  public class IntersectionResultArray : IEnumerable<IntersectionResult>
+  {
+    readonly List<IntersectionResult> resultats = new List<IntersectionResult>();
+    internal IntersectionResultArray(IEnumerable<IntersectionResult> r) { resultats.AddRange(r); }
+    public int Size { get { return resultats.Count; } }
+    [System.Runtime.CompilerServices.IndexerName("Element")]
+    public IntersectionResult this[int i] { get { return resultats[i]; } }
+    public IntersectionResult get_Item(int i) { return resultats[i]; }
+    public IEnumerator<IntersectionResult> GetEnumerator() { return resultats.GetEnumerator(); }
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+  }
+
   public abstract class Curve : GeometryObject
   {
     public abstract XYZ GetEndPoint(int i);
     public abstract double Length { get; }
     public abstract IList<XYZ> Tessellate();
     public abstract Curve CreateTransformed(Transform t);
+    public abstract double GetEndParameter(int i);
+    /// <summary>Point au paramètre brut, ou à la fraction de la courbe quand il est normalisé.</summary>
+    public abstract XYZ Evaluate(double parametre, bool normalise);
+    /// <summary>Le point de la courbe le plus proche.</summary>
+    public abstract IntersectionResult Project(XYZ point);
+    public abstract SetComparisonResult Intersect(Curve autre, out IntersectionResultArray resultats);
   }
 
   public class Line : Curve
@@ -119,6 +147,41 @@ namespace Autodesk.Revit.DB
     public override double Length { get { return debut.DistanceTo(fin); } }
     public override IList<XYZ> Tessellate() { return new List<XYZ> { debut, fin }; }
     public override Curve CreateTransformed(Transform t) { return new Line(t.OfPoint(debut), t.OfPoint(fin), borne); }
+    public override double GetEndParameter(int i) { return i == 0 ? 0 : Length; }
+    public override XYZ Evaluate(double parametre, bool normalise) { return debut + (fin - debut) * (normalise ? parametre : parametre / Length); }
+    /// <summary>Paramètre brut (distance depuis l'origine) du pied de la perpendiculaire, borné aux extrémités pour une ligne bornée.</summary>
+    double Pied(XYZ point)
+    {
+      var t = (point - debut).DotProduct(Direction);
+      return borne ? Math.Max(0, Math.Min(Length, t)) : t;
+    }
+    public override IntersectionResult Project(XYZ point)
+    {
+      var t = Pied(point);
+      var p = debut + Direction * t;
+      return new IntersectionResult(p, p.DistanceTo(point), t);
+    }
+    public override SetComparisonResult Intersect(Curve autre, out IntersectionResultArray resultats)
+    {
+      resultats = null;
+      var l = autre as Line;
+      if (l == null) throw new NotSupportedException("Seules les lignes se croisent dans ce remplaçant.");
+      XYZ d1 = Direction, d2 = l.Direction, w = l.debut - debut;
+      var n = d1.CrossProduct(d2);
+      const double eps = 1e-9;
+      if (n.GetLength() < eps)
+      {
+        // parallèles : disjointes, ou sur la même droite
+        return w.CrossProduct(d1).GetLength() > eps ? SetComparisonResult.Disjoint : SetComparisonResult.Equal;
+      }
+      if (Math.Abs(w.DotProduct(n)) > 1e-6 * Math.Max(1, w.GetLength())) return SetComparisonResult.Disjoint;
+      var t1 = w.CrossProduct(d2).DotProduct(n) / n.DotProduct(n);
+      var t2 = w.CrossProduct(d1).DotProduct(n) / n.DotProduct(n);
+      if ((borne && (t1 < -eps || t1 > Length + eps)) || (l.borne && (t2 < -eps || t2 > l.Length + eps))) return SetComparisonResult.Disjoint;
+      var p = debut + d1 * t1;
+      resultats = new IntersectionResultArray(new[] { new IntersectionResult(p, 0, t1) });
+      return SetComparisonResult.Overlap;
+    }
   }
 
   public class CurveLoop : IEnumerable<Curve>
@@ -155,6 +218,7 @@ namespace Autodesk.Revit.DB
     public XYZ Max { get; set; }
     public Transform Transform { get; set; }
     public bool Enabled { get; set; }
+    internal BoundingBoxXYZ Copie() { return new BoundingBoxXYZ { Min = Min, Max = Max, Transform = Transform, Enabled = Enabled }; }
     internal static BoundingBoxXYZ De(IEnumerable<XYZ> points)
     {
       var l = points.ToList();
@@ -237,6 +301,42 @@ namespace Autodesk.Revit.DB
       }
     }
     public IList<CurveLoop> GetEdgesAsCurveLoops() { return boucles.Select(b => CurveLoop.Create(b.ToList())).ToList(); }
+    /// <summary>Face plane : la même normale partout.</summary>
+    public XYZ ComputeNormal(UV point) { return Normale; }
+    /// <summary>L'origine UV est le premier sommet de la boucle extérieure ; U suit sa première arête.</summary>
+    public XYZ Evaluate(UV point)
+    {
+      var s = boucles[0].Sommets();
+      var u = (s[1] - s[0]).Normalize();
+      return s[0] + u * point.U + Normale.CrossProduct(u) * point.V;
+    }
+    public EdgeArrayArray EdgeLoops { get { return new EdgeArrayArray(boucles.Select(b => new EdgeArray(b.Select(c => new Edge(c))))); } }
+  }
+
+  public class Edge : GeometryObject
+  {
+    readonly Curve courbe;
+    internal Edge(Curve courbe) { this.courbe = courbe; }
+    public Curve AsCurve() { return courbe; }
+  }
+
+  public class EdgeArray : IEnumerable<Edge>
+  {
+    readonly List<Edge> aretes;
+    internal EdgeArray(IEnumerable<Edge> aretes) { this.aretes = aretes.ToList(); }
+    public int Size { get { return aretes.Count; } }
+    public IEnumerator<Edge> GetEnumerator() { return aretes.GetEnumerator(); }
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+  }
+
+  public class EdgeArrayArray : IEnumerable<EdgeArray>
+  {
+    readonly List<EdgeArray> boucles;
+    internal EdgeArrayArray(IEnumerable<EdgeArray> boucles) { this.boucles = boucles.ToList(); }
+    public int Size { get { return boucles.Count; } }
+    public EdgeArray this[int i] { get { return boucles[i]; } }
+    public IEnumerator<EdgeArray> GetEnumerator() { return boucles.GetEnumerator(); }
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
   }
 
   public class FaceArray : IEnumerable<Face>

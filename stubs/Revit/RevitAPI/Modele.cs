@@ -81,9 +81,12 @@ namespace Autodesk.Revit.DB
         else if (valeur.Type == JTokenType.Integer && typeParam != ParameterType.Length) { stockage = StorageType.Integer; v = (int)valeur; }
         else if (valeur.Type == JTokenType.Float || valeur.Type == JTokenType.Integer) { stockage = StorageType.Double; v = (double)valeur; }
         else { stockage = StorageType.String; v = (string)valeur; }
+        // un paramètre intégré nommé par sa clé (ALL_MODEL_CODE...) reprend la définition que l'élément porte déjà
         BuiltInParameter bip;
         if (!Enum.TryParse(p.Name, out bip)) bip = BuiltInParameter.INVALID;
-        e.AjouteParametre(new InternalDefinition(p.Name, bip, stockage, typeParam), v);
+        var existant = bip == BuiltInParameter.INVALID ? null : e.definitions.OfType<InternalDefinition>().FirstOrDefault(d => d.BuiltInParameter == bip);
+        if (existant != null) e.valeurs[existant] = v;
+        else e.AjouteParametre(new InternalDefinition(p.Name, bip, stockage, typeParam), v);
       }
     }
   }
