@@ -92,6 +92,9 @@ public class ExportTests
       Assert.Equal(4, ws.Pictures.Count(p => p.TopLeftCell.Address.ColumnLetter == "P"));
       Assert.Equal(4, ws.Pictures.Count(p => p.TopLeftCell.Address.ColumnLetter == "Q"));
       Assert.Equal(XLBorderStyleValues.Medium, ws.Cell("A2").Style.Border.TopBorder);
+      // le lien suit l'hôte dès la première ligne libre
+      Assert.Equal(new[] { "2", "3", "4" }, hote.Select(l => ws.Column("C").CellsUsed().First(c => c.GetString() == l[2]).Address.RowNumber.ToString()));
+      Assert.Equal(lien[2], ws.Cell("C5").GetString());
       Assert.Equal(ws.Row(2).Height, ws.Row(4).Height);
     }
     // les vues dupliquées, la coupe et les étiquettes de pièce posées pour les images sont supprimées
