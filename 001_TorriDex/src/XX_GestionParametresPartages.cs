@@ -128,9 +128,12 @@ namespace TorriDex
                         }
                         else
                         {//on supprime le parametre partage interne pour la suite de la vérification. suppression possible que si pas utilisé. Vérification sera faire à l'étape 3
-                            // This Delete runs outside any transaction opened here, so the caller
-                            // must already have one open.
-                            MesDonnees.docHote.Delete(spe.Id);
+                            using (Transaction transSuppression = new Transaction(MesDonnees.docHote, "Suppression du parametre partage en double"))
+                            {
+                                transSuppression.Start();
+                                MesDonnees.docHote.Delete(spe.Id);
+                                transSuppression.Commit();
+                            }
                             texteExport += " - SUPPRIME";
                         }
                     }

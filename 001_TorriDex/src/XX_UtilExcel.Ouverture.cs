@@ -6,7 +6,8 @@ namespace TorriDex
     partial class XX_UtilExcel
     {
         /// <summary>
-        /// Ouvre le classeur et sa feuille active ; _initReussie dit si l'ouverture a réussi.
+        /// Ouvre le classeur et sa feuille active ; _initReussie dit si l'ouverture a réussi. En cas
+        /// d'échec, un classeur vide tient la place, que FermeExcel peut fermer.
         /// </summary>
         internal XX_UtilExcel(string path, bool lectureSeule)
         {
@@ -21,6 +22,8 @@ namespace TorriDex
             }
             catch
             {
+                _WB = _XL.Workbooks.Add();
+                _Sheet = (Excel.Worksheet)_WB.ActiveSheet;
                 _initReussie = false;
             }
         }

@@ -39,6 +39,17 @@ namespace Microsoft.Office.Interop.Excel
             return classeur;
         }
 
+        // Un classeur vide, d'une feuille, qui n'a pas encore de fichier.
+        public Workbook Add()
+        {
+            var xl = new XLWorkbook();
+            xl.AddWorksheet("Feuil1");
+            var classeur = new Workbook(_appli, xl, "", false);
+            Liste.Add(classeur);
+            _appli.ActiveWorkbook = classeur;
+            return classeur;
+        }
+
         // Un argument facultatif omis (null, Type.Missing) vaut faux ; sinon sa valeur booléenne.
         internal static bool Booleen(object valeur) => valeur != null && !(valeur is Missing) && Convert.ToBoolean(valeur);
     }

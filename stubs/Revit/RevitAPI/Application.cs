@@ -14,6 +14,14 @@ namespace Autodesk.Revit.ApplicationServices
     public LanguageType Language { get; set; }
     public double ShortCurveTolerance { get { return 1.0 / 256.0; } }
     public Creation.Application Create { get { return new Creation.Application(); } }
+    public string SharedParametersFilename { get; set; }
+    /// <summary>Le fichier de paramètres partagés réglé, ou null s'il n'y en a pas ou qu'il ne se lit pas.</summary>
+    public DefinitionFile OpenSharedParameterFile()
+    {
+      if (string.IsNullOrEmpty(SharedParametersFilename)) return null;
+      try { return new DefinitionFile(SharedParametersFilename); }
+      catch (System.IO.IOException) { return null; }
+    }
 
     /// <summary>Ouvre un modèle écrit en JSON (voir stubs/Revit/samples).</summary>
     public Document OpenDocumentFile(string chemin)
@@ -31,6 +39,8 @@ namespace Autodesk.Revit.Creation
   {
     internal Application() { }
     public Options NewGeometryOptions() { return new Options(); }
+    public CategorySet NewCategorySet() { return new CategorySet(); }
+    public InstanceBinding NewInstanceBinding(CategorySet categories) { return new InstanceBinding(categories); }
   }
 }
 

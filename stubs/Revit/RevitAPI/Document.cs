@@ -42,6 +42,7 @@ namespace Autodesk.Revit.DB
     public ProjectInfo ProjectInformation { get { return elements.Values.OfType<ProjectInfo>().FirstOrDefault(); } }
     public View ActiveView { get { return vueActive; } }
     public Creation.Document Create { get { return new Creation.Document(this); } }
+    public BindingMap ParameterBindings { get { return new BindingMap(this); } }
     public bool IsModifiable { get { return transactionsOuvertes > 0; } }
     public void Dispose() { }
 

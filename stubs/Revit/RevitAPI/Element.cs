@@ -48,6 +48,10 @@ namespace Autodesk.Revit.DB
       {
         var set = new ParameterSet();
         foreach (var d in definitions) set.Insert(new Parameter(this, d));
+        // les paramètres partagés liés à la catégorie de l'élément (liaison d'occurrence)
+        if (Document != null && !(this is ElementType))
+          foreach (var spe in Document.elements.Values.OfType<SharedParameterElement>().Where(s => s.categoriesLiees.Contains(categorieId)))
+            set.Insert(new Parameter(this, spe.definition));
         foreach (var p in ParametresCalcules()) set.Insert(p);
         return set;
       }

@@ -105,5 +105,3 @@ namespace Autodesk.Revit.UI.Selection
     public void SetElementIds(ICollection<ElementId> elementIds) { ids.Clear(); ids.AddRange(elementIds); }
   }
 }
-
-namespace Autodesk.Revit.UI.Events { }
