@@ -1,7 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
-using PDV.UTILS;
+using UTILS;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 
 namespace PDV
 {
@@ -24,7 +24,7 @@ namespace PDV
             _listeSommets = listeSommets;
         }
         /// <summary>
-        /// Constructeur d'une boucle à partir d'une liste de GeoAPI.Geometries.Coordinate
+        /// Constructeur d'une boucle à partir d'une liste de NetTopologySuite.Geometries.Coordinate
         /// </summary>
         /// <param name="listeSommets"></param>
         internal Boucle(List<Coordinate> listeSommets)

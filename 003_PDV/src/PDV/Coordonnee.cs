@@ -1,6 +1,6 @@
 using System;
 using Autodesk.Revit.DB;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 
 
 namespace PDV
@@ -31,10 +31,10 @@ namespace PDV
             Y = y;
         }
         /// <summary>
-        /// Comment construire un point à partir d'un point GeoAPI.Geometries.Coordinate
+        /// Comment construire un point à partir d'un point NetTopologySuite.Geometries.Coordinate
         /// </summary>
-        /// <param name="coord">GeoAPI.Geometries.Coordinate</param>
-        internal Coordonnee(GeoAPI.Geometries.Coordinate coord)
+        /// <param name="coord">NetTopologySuite.Geometries.Coordinate</param>
+        internal Coordonnee(NetTopologySuite.Geometries.Coordinate coord)
         {
             // Only X and Y are copied, so the Z of the GeoAPI coordinate is dropped and the point
             // lives in plan.
@@ -142,7 +142,7 @@ namespace PDV
             }
         }
         /// <summary>
-        /// Méthode qui convertit le point en point GeoAPI.Geometries.Coordinate avec z=0 par défaut ou le paramètre en entrée
+        /// Méthode qui convertit le point en point NetTopologySuite.Geometries.Coordinate avec z=0 par défaut ou le paramètre en entrée
         /// </summary>
         /// <param name="z"></param>
         /// <returns></returns>
@@ -151,11 +151,11 @@ namespace PDV
             // This follows the same rule as ConvertitXYZ: z = 0 falls back to UTILS.MesDonnees.z.
             if (z != 0)
             { 
-                return new Coordinate(X, Y, z);
+                return new CoordinateZ(X, Y, z);
             }
             else
             {
-                return new Coordinate(X, Y, UTILS.MesDonnees.z);
+                return new CoordinateZ(X, Y, UTILS.MesDonnees.z);
             }
         }
         /// <summary>

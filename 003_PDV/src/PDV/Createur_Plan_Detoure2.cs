@@ -12,11 +12,11 @@ using Autodesk.Revit.DB.Events;
 using System.Runtime.InteropServices;
 using NetTopologySuite;
 using NetTopologySuite.Geometries;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 using Line = Autodesk.Revit.DB.Line;
 using Path = System.IO.Path;
 using Plane = Autodesk.Revit.DB.Plane;
-using Point = GeoAPI.Geometries.Coordinate;
+using Point = NetTopologySuite.Geometries.Coordinate;
 
 
 namespace PDV
@@ -71,6 +71,114 @@ namespace PDV
                 _msgWarnings.Add(GLOBAL.Langue["W_PGD"][GLOBAL.Language]);
 
 
+            return true;
+        }
+
+        // Méthode de création de la liste des contours cibles
+        internal bool CreerContours()
+        {
+            _messageDebug = "\r\n \r\n---------- DETERMINATION DU CONTOUR DES APPARTEMENTS -----------\r\n";
+
+            // Aligns the geometry tolerance with Revit's short curve tolerance. Segments shorter
+            // than this would be rejected when the crop loop is built.
+            UTILS.MesDonnees.tolerance = _uiApp.Application.ShortCurveTolerance;
+
+            // Rendre les liens délimitant les pièces
+            using (Transaction t = new Transaction(GLOBAL.docSource, "Murs lies bordent pieces"))
+            {
+                // Link walls must be room-bounding before the host rooms compute their boundaries.
+                // This must happen before any GetBoundarySegments call in this run.
+                t.Start();
+                foreach (RevitLinkInstance rli in GLOBAL.rLinksList)
+                {
+                    // Link instances whose document was unloaded or deleted are skipped.
+                    if (rli.IsValidObject == true)
+                    {
+                        RevitLinkType rlT = GLOBAL.docSource.GetElement(rli.GetTypeId()) as RevitLinkType;
+                        rlT.get_Parameter(BuiltInParameter.WALL_ATTR_ROOM_BOUNDING).Set(1);
+                    }
+                }
+                t.Commit();
+            }
+
+            // Création ddes niveaux ghosts
+            geNiv.creerNiveaux();
+
+            string messageT = "";
+            // Builds a debug listing of link level to host ghost level. The text is assembled here
+            // but never added to _messageDebug.
+            foreach (ElementId rlId in geNiv.guestsLevels.Keys)
+            {
+                messageT += "\n\r- Link: " + rlId;
+                foreach (var item in geNiv.guestsLevels[rlId])
+                {
+                    messageT += "\r\t- Niveau GUEST:" + item.Key.IntegerValue + " --- HOTE: " + item.Value.IntegerValue;
+                }
+            }
+
+
+            // Listes de sortie stockées 
+            int complet = 0;
+            int failed = 0;
+
+            // The group lets the individual transactions of all apartments be committed together.
+            using (TransactionGroup tG = new TransactionGroup(_documentHote, "Creation de l'ensemble des contours"))
+            {
+                tG.Start();
+                // Index 0 is the host document and indices 1..n map to rLinksList[j - 1]. The
+                // upper bound is therefore Count + 1.
+                for (int j = 0; j < GLOBAL.rLinksList.Count() + 1; j++)
+                {
+                    if (j == 0)
+                    {
+                        _documentLie = _documentHote;
+                        _tfDocumentLie = Transform.Identity;
+                        _idRLI = new ElementId(-1);
+                    }
+                    else
+                    {
+                        // GetLinkDocument returns null for an unloaded link, so PathName throws
+                        // and the link is skipped through the catch.
+                        try
+                        {
+                            _documentLie = GLOBAL.rLinksList[j - 1].GetLinkDocument();
+                            _tfDocumentLie = GLOBAL.rLinksList[j - 1].GetTotalTransform();
+                            _idRLI = GLOBAL.rLinksList[j - 1].Id;
+                            _messageDebug += string.Format("\r\n\t ---- Traitement du document {0} avec compteur = {1}", _documentLie.PathName, j);
+                        }
+                        catch
+                        {
+                            _messageDebug += string.Format("\r\n\t ---- Traitement du document pour {0} passé car document invalide", j);
+                            continue;
+                        }
+                    }
+
+                    GestionnaireStreamWriter.EcritStreamWriter(ref _messageDebug);
+
+                    // Apartments are keyed by document PathName. The host and each link must
+                    // therefore have distinct paths.
+                    foreach (string app in GLOBAL.listeAppartementsDocsNiveaux[_documentLie.PathName].Keys)
+                    {
+                        // Apartments not selected for processing, or all apartments when the
+                        // selection is null, are skipped.
+                        if (MesDonnees.apptATraiter == null || !MesDonnees.apptATraiter.Contains(app))
+                            continue;
+
+                        // A return of 0 means no level of the apartment succeeded. A partial
+                        // success counts as complete.
+                        int stat = CreationContoursAppartement(app);
+                        if (stat == 0) failed++;
+                        else complet++;
+
+                    }
+                }
+                tG.Commit();
+            }
+            _messageDebug += "\r\n \r\n Bilan du programme : \r\n - contours créés avec succès " + complet.ToString();
+            _messageDebug += "\r\n - contours non créés : " + failed.ToString();
+
+
+            GestionnaireStreamWriter.EcritStreamWriter(ref _messageDebug);
             return true;
         }
 
@@ -272,7 +380,7 @@ namespace PDV
                     _messageDebug += string.Format("\r\n\t\t\t Rotation de la vue initiale déterminée : {0}", angleVPrincipale * 180d / Math.PI);
                     // The plan is turned by the difference between the reference view's angle and
                     // its own, so that it matches the main view's orientation.
-                    UTILS_polygones.TourneVue(_uidoc, _vue.Id, (-(angleVPrincipale - angleVPlan)));
+                    UTILS_polygones.TourneVue(_uidoc, _vue.Id, (-(angleVPrincipale - angleVPlan)), false);
                     _messageDebug += "\r\n\t\t\t Vue tournée !!";
 
                 }

@@ -1,7 +1,7 @@
 using System;
 using NetTopologySuite.Geometries;
 using Autodesk.Revit.DB;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 
 namespace PDV
 {
@@ -31,7 +31,7 @@ namespace PDV
             P1 = c1;
         }
         /// <summary>
-        /// Constructeur d'un segment à partir de points GeoAPI.Geometries.Coordinate
+        /// Constructeur d'un segment à partir de points NetTopologySuite.Geometries.Coordinate
         /// </summary>
         /// <param name="c0"></param>
         /// <param name="c1"></param>

@@ -11,7 +11,7 @@ using NetTopologySuite.Geometries;
 using NetTopologySuite.Algorithm;
 using NetTopologySuite.Operation.Union;
 using Autodesk.Revit.UI.Selection;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 
 namespace PDV
 {

@@ -5,7 +5,7 @@ using System.Linq;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using PDV.UTILS;
+using UTILS;
 
 namespace PDV {
     internal static class CotationPieces {
@@ -106,7 +106,7 @@ namespace PDV {
 
             GestionnaireStreamWriter.EcritStreamWriter("\n\t-Cotes tracées ");
             // The two spans are reordered so the length parameter always receives the larger one.
-            if (DATA_Interface.fillRoomParameters) {
+            if (Cotateur.fillRoomParameters) {
                 if (test2 > test1) {
                     double temp = test1;
                     test1 = test2;

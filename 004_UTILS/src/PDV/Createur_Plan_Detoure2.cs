@@ -1,4 +1,3 @@
-using Addin_Framework;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
@@ -6,8 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UTILS;
-using UTILS.GestionnaireInterfaces;
-using UTILS.Securite_Logiciel;
 
 namespace PDV
 {
@@ -1263,7 +1260,7 @@ namespace PDV
                     message += string.Format("\r\n\t\t\t\t Compteur = {0} - traitement de la pièce d'Id {1} et de surface {2}", compteur2, eltI, UnitUtils.ConvertFromInternalUnits(monPoly1.aire, DisplayUnitType.DUT_SQUARE_METERS));
 
                     // Nouveau polygone
-                    GeoAPI.Geometries.Coordinate[] coords = new GeoAPI.Geometries.Coordinate[monPoly1.listeSommets.Count() + 1];
+                    NetTopologySuite.Geometries.Coordinate[] coords = new NetTopologySuite.Geometries.Coordinate[monPoly1.listeSommets.Count() + 1];
                     for (int i = 0; i < monPoly1.listeSommets.Count(); i++)
                         coords[i] = monPoly1.listeSommets[i].ConvertitGeo();
 
@@ -1382,9 +1379,9 @@ namespace PDV
                 Boucle boucSortie = new Boucle(new List<Coordonnee>());
                 // NTS coordinates repeat the first point at the end, so the loop has one duplicate
                 // vertex before simplification.
-                GeoAPI.Geometries.Coordinate[] contourAppartement = polyUnion.Coordinates;
+                NetTopologySuite.Geometries.Coordinate[] contourAppartement = polyUnion.Coordinates;
 
-                foreach (GeoAPI.Geometries.Coordinate cord in contourAppartement)
+                foreach (NetTopologySuite.Geometries.Coordinate cord in contourAppartement)
                     boucSortie.listeSommets.Add(new Coordonnee(cord));
 
                 message += string.Format("\r\n\t\t\t\t Contour avant simplification à {0} côtés, aire {1}", boucSortie.Count(), UnitUtils.ConvertFromInternalUnits(boucSortie.aire, DisplayUnitType.DUT_SQUARE_METERS));

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DATA;
-using if_SharedParams;
 using NetTopologySuite.Geometries;
-using SecuredStreamWriter;
 using System.Windows;
 using PDV;
 

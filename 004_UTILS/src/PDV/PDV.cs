@@ -10,6 +10,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using UTILS;
+using UTILS_layout;
 
 using View = Autodesk.Revit.DB.View;
 

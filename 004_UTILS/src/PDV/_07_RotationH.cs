@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using UTILS;
-using UTILS.Maths;
 
 namespace PDV
 {

@@ -537,7 +537,7 @@ namespace UTILS
             {
                 if (vReperage.ViewTemplateId == ElementId.InvalidElementId)
                 {
-                    warningsModele.Add(SecretCode.Langue["W_vrep_no_template"][SecretCode.Language]);
+                    warningsModele.Add(GLOBAL.Langue["W_vrep_no_template"][GLOBAL.Language]);
                 }
 
                 // A warning is added when the view's dependency value is not one of the accepted
@@ -545,7 +545,7 @@ namespace UTILS
                 if (!GLOBAL.view_dependant.Contains(vReperage.get_Parameter(BuiltInParameter.VIEW_DEPENDENCY)
                         .AsString()))
                 {
-                    warningsModele.Add(SecretCode.Langue["W_vprep_dependant"][SecretCode.Language]);
+                    warningsModele.Add(GLOBAL.Langue["W_vprep_dependant"][GLOBAL.Language]);
                 }
             }
 
@@ -553,18 +553,18 @@ namespace UTILS
             {
                 if (vPrincipale.ViewTemplateId == ElementId.InvalidElementId)
                 {
-                    warningsModele.Add(SecretCode.Langue["W_vprin_no_template"][SecretCode.Language]);
+                    warningsModele.Add(GLOBAL.Langue["W_vprin_no_template"][GLOBAL.Language]);
                 }
 
                 if (!GLOBAL.view_dependant.Contains(vPrincipale.get_Parameter(BuiltInParameter.VIEW_DEPENDENCY)
                         .AsString()))
                 {
-                    warningsModele.Add(SecretCode.Langue["W_vprin_dependant"][SecretCode.Language]);
+                    warningsModele.Add(GLOBAL.Langue["W_vprin_dependant"][GLOBAL.Language]);
                 }
             }
             else
             {
-                warningsModele.Add(SecretCode.Langue["W_vprin_no_exist"][SecretCode.Language]);
+                warningsModele.Add(GLOBAL.Langue["W_vprin_no_exist"][GLOBAL.Language]);
             }
 
             if (scheduleList.Count > 0)
@@ -590,12 +590,12 @@ namespace UTILS
                 if (errSchedsi - countSchedule > 0)
                 {
                     warningsModele.Add((errSchedsi - countSchedule) +
-                                       SecretCode.Langue["W_Sched_param"][SecretCode.Language]);
+                                       GLOBAL.Langue["W_Sched_param"][GLOBAL.Language]);
                 }
             }
             else
             {
-                warningsModele.Add(SecretCode.Langue["W_sched_no_exist"][SecretCode.Language]);
+                warningsModele.Add(GLOBAL.Langue["W_sched_no_exist"][GLOBAL.Language]);
             }
 
             return true;

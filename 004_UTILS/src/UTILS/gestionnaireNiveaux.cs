@@ -6,10 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using System.Windows.Documents;
-using System.Windows.Media.Media3D;
 using Autodesk.Revit.UI.Selection;
-using GeoAPI.Geometries;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.IO;
 using NetTopologySuite.Simplify;

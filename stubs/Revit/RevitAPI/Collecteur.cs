@@ -61,3 +61,16 @@ namespace Autodesk.Revit.DB
     internal override bool Passe(Element e) { return a.Passe(e) || b.Passe(e); }
   }
 }
+
+namespace Autodesk.Revit.DB
+{
+  public enum CurveElementType { Invalid = -1, ModelCurve, DetailCurve, SymbolicCurve, ReferenceLine, AreaSeparation, RoomSeparation, SpaceSeparation }
+
+  /// <summary>Les lignes (CurveElement) d'une sorte : séparations de pièces, d'espaces, de surfaces, lignes de détail ou de modèle.</summary>
+  public class CurveElementFilter : ElementFilter
+  {
+    readonly CurveElementType type;
+    public CurveElementFilter(CurveElementType type) { this.type = type; }
+    internal override bool Passe(Element e) { var c = e as CurveElement; return c != null && c.TypeDeCourbe == type; }
+  }
+}

@@ -41,6 +41,22 @@ namespace Autodesk.Revit.DB
     /// <summary>Refuse toute modification hors transaction, comme Revit.</summary>
     internal void Modifie() { if (Document != null) Document.VerifieModifiable(); }
 
+    /// <summary>Copie non rangée de l'élément : mêmes champs, listes de paramètres et d'entités à elle.</summary>
+    internal Element Clone(bool avecEntites = true)
+    {
+      var copie = (Element)MemberwiseClone();
+      copie.Document = null;
+      copie.Id = null;
+      copie.uniqueId = null;
+      copie.definitions = new List<Definition>(definitions);
+      copie.valeurs = new Dictionary<Definition, object>(valeurs);
+      copie.entites = avecEntites ? entites.ToDictionary(kv => kv.Key, kv => kv.Value.Copie()) : new Dictionary<Guid, Entity>();
+      return copie;
+    }
+
+    /// <summary>Déplace ce que l'élément dessine (copie entre vues, rotation d'un élément sans emplacement).</summary>
+    internal virtual void Transforme(Transform t) { throw new Exceptions.ArgumentException("L'élément " + Id + " ne peut pas être déplacé ainsi."); }
+
     // ---- Paramètres ----
     public ParameterSet Parameters
     {
@@ -147,6 +163,8 @@ namespace Autodesk.Revit.DB
     }
     public int Size { get { return parId.Count; } }
     public Category get_Item(BuiltInCategory bic) { return Trouve(new ElementId(bic)); }
+    [System.Runtime.CompilerServices.IndexerName("Element")]
+    public Category this[BuiltInCategory bic] { get { return get_Item(bic); } }
     public Category get_Item(string nom) { return parId.Values.FirstOrDefault(c => c.Name == nom); }
     internal Category Trouve(ElementId id) { Category c; return id != null && parId.TryGetValue(id.IntegerValue, out c) ? c : null; }
     public IEnumerator<Category> GetEnumerator() { return parId.Values.GetEnumerator(); }

@@ -1,6 +1,7 @@
 // Remplaçant de l'API Revit (hôte absent de ces machines) : catégories et paramètres intégrés que le code nomme.
-// Les pièces et les espaces gardent les numéros que le code compare (-2000160, -2003600) ;
-// les autres valeurs ne servent qu'à distinguer les catégories entre elles.
+// Les pièces et les espaces gardent les numéros que le code compare (-2000160, -2003600), et les deux
+// paramètres de zone ceux qu'il convertit depuis un entier (-1114300, -1114384) ; les autres valeurs ne
+// servent qu'à distinguer les catégories et les paramètres entre eux.
 using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
@@ -38,6 +39,10 @@ namespace Autodesk.Revit.DB
     OST_HVAC_Zones = -2900024,
     OST_Dimensions = -2900025,
     OST_Schedules = -2900026,
+    OST_ScheduleGraphics = -2900027,
+    OST_CropBoundary = -2900028,
+    OST_StairsRuns = -2900029,
+    OST_AreaSchemeLines = -2900030,
   }
 
   static class NomsCategories
@@ -56,6 +61,8 @@ namespace Autodesk.Revit.DB
       { BuiltInCategory.OST_MEPSpaceTags, "Etiquettes d'espace" }, { BuiltInCategory.OST_DoorTags, "Etiquettes de porte" },
       { BuiltInCategory.OST_RasterImages, "Images raster" }, { BuiltInCategory.OST_RvtLinks, "Liens RVT" },
       { BuiltInCategory.OST_HVAC_Zones, "Zones CVC" }, { BuiltInCategory.OST_Dimensions, "Cotes" }, { BuiltInCategory.OST_Schedules, "Nomenclatures" },
+      { BuiltInCategory.OST_ScheduleGraphics, "Graphiques de nomenclature" }, { BuiltInCategory.OST_CropBoundary, "Cadrage" },
+      { BuiltInCategory.OST_StairsRuns, "Volées" }, { BuiltInCategory.OST_AreaSchemeLines, "Lignes de séparation de surface" },
     };
     internal static string Nom(BuiltInCategory bic) { string n; return noms.TryGetValue(bic, out n) ? n : bic.ToString(); }
     internal static CategoryType Type(BuiltInCategory bic)
@@ -65,9 +72,10 @@ namespace Autodesk.Revit.DB
         case BuiltInCategory.OST_TextNotes: case BuiltInCategory.OST_GenericAnnotation: case BuiltInCategory.OST_RoomTags:
         case BuiltInCategory.OST_MEPSpaceTags: case BuiltInCategory.OST_DoorTags: case BuiltInCategory.OST_Dimensions:
         case BuiltInCategory.OST_TitleBlocks: case BuiltInCategory.OST_Viewports: case BuiltInCategory.OST_RasterImages:
+        case BuiltInCategory.OST_ScheduleGraphics:
           return CategoryType.Annotation;
         case BuiltInCategory.OST_Views: case BuiltInCategory.OST_Viewers: case BuiltInCategory.OST_Sheets:
-        case BuiltInCategory.OST_ProjectInformation: case BuiltInCategory.OST_Schedules:
+        case BuiltInCategory.OST_ProjectInformation: case BuiltInCategory.OST_Schedules: case BuiltInCategory.OST_CropBoundary:
           return CategoryType.Internal;
         default:
           return CategoryType.Model;
@@ -95,6 +103,9 @@ namespace Autodesk.Revit.DB
     STAIRS_BASE_LEVEL_PARAM = -1900015,
     STAIRS_TOP_LEVEL_PARAM = -1900016,
     WALL_ATTR_ROOM_BOUNDING = -1900017,
+    // les deux numéros que le code écrit en clair (UTILS_Schedule) : le nom de la zone CVC, et la zone d'un espace
+    ZONE_NAME = -1114300,
+    SPACE_ZONE_NAME = -1114384,
   }
 
   public enum BuiltInParameterGroup { INVALID = -1, PG_DATA = -5000100, PG_TEXT = -5000101 }

@@ -3,6 +3,10 @@
 //   famille: <nom>
 //   categorie: <BuiltInCategory>
 //   type: <nom du type>            (une ligne par type)
+//   parametre: <nom> = <ParameterType>   (paramètre d'occurrence, une ligne par paramètre)
+// Dans le modèle JSON, un FamilySymbol nomme les siens : "parametresOccurrence": { "Nom": "Text" } ; une occurrence
+// posée dans une vue (cartouche, annotation) a son "point" et sa "rotation" (degrés).
+// Un mur délimite les pièces sauf "delimitePieces": false.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +22,7 @@ namespace Autodesk.Revit.DB
   {
     internal ElementId familleId = ElementId.InvalidElementId;
     internal double largeur = 3, hauteur = 7;
+    internal List<KeyValuePair<string, ParameterType>> parametresOccurrence = new List<KeyValuePair<string, ParameterType>>();
     public Family Family { get { return Document.GetElement(familleId) as Family; } }
     public override string FamilyName { get { return Family == null ? nomFamille : Family.Name; } }
     internal override void Lit(JObject o)
@@ -27,6 +32,8 @@ namespace Autodesk.Revit.DB
       if (categorieId == ElementId.InvalidElementId && Family != null) categorieId = Family.categorieId;
       largeur = (double?)o["largeur"] ?? largeur;
       hauteur = (double?)o["hauteur"] ?? hauteur;
+      foreach (var p in (o["parametresOccurrence"] as JObject ?? new JObject()).Properties())
+        parametresOccurrence.Add(new KeyValuePair<string, ParameterType>(p.Name, (ParameterType)Enum.Parse(typeof(ParameterType), (string)p.Value)));
     }
   }
 
@@ -42,12 +49,15 @@ namespace Autodesk.Revit.DB
   {
     readonly Func<XYZ> lire;
     readonly Action<XYZ> ecrire;
-    internal LocationPoint(Func<XYZ> lire, Action<XYZ> ecrire) { this.lire = lire; this.ecrire = ecrire; }
+    readonly Action<double> tourne;
+    internal LocationPoint(Func<XYZ> lire, Action<XYZ> ecrire, Action<double> tourne = null) { this.lire = lire; this.ecrire = ecrire; this.tourne = tourne; }
     public XYZ Point { get { return lire(); } set { ecrire(value); } }
     public override bool Move(XYZ translation) { ecrire(lire() + translation); return true; }
+    /// <summary>Tourne le point autour de l'axe ; l'élément tourne aussi sur lui-même autour d'un axe vertical.</summary>
     public override bool Rotate(Line axe, double angle)
     {
       ecrire(Transform.CreateRotationAtPoint(axe.Direction, angle, axe.Origin).OfPoint(lire()));
+      if (tourne != null) tourne(axe.Direction.Z >= 0 ? angle : -angle);
       return true;
     }
   }
@@ -70,12 +80,43 @@ namespace Autodesk.Revit.DB
   public class FamilyInstance : Element
   {
     internal XYZ point = XYZ.Zero;
+    internal double angle;
     internal ElementId hoteId = ElementId.InvalidElementId;
     internal bool retournee, miroir;
 
     public FamilySymbol Symbol { get { return Document.GetElement(typeId) as FamilySymbol; } }
     public Element Host { get { return Document.GetElement(hoteId); } }
-    public override Location Location { get { return new LocationPoint(() => point, p => { Modifie(); point = p; }); } }
+    public override Location Location { get { return new LocationPoint(() => point, p => { Modifie(); point = p; }, a => { Modifie(); angle += a; }); } }
+
+    /// <summary>Nouvelle occurrence d'un symbole, posée au point (dans la vue donnée), avec les paramètres d'occurrence de sa famille.</summary>
+    internal static FamilyInstance Nouvelle(FamilySymbol symbole, XYZ point, ElementId vueId)
+    {
+      var fi = new FamilyInstance { typeId = symbole.Id, categorieId = symbole.categorieId, point = point, vueProprietaireId = vueId };
+      fi.AjouteParametresDuSymbole(symbole);
+      return fi;
+    }
+    void AjouteParametresDuSymbole(FamilySymbol symbole)
+    {
+      foreach (var p in symbole.parametresOccurrence.Where(p => !definitions.Any(d => d.Name == p.Key)))
+      {
+        var stockage = ExternalDefinition.Stockage(p.Value);
+        AjouteParametre(new InternalDefinition(p.Key, BuiltInParameter.INVALID, stockage, p.Value),
+          stockage == StorageType.String ? "" : stockage == StorageType.Integer ? 0 : stockage == StorageType.Double ? (object)0.0 : ElementId.InvalidElementId);
+      }
+    }
+
+    /// <summary>Repère de l'occurrence : pour une porte, la main et la façade ; sinon sa rotation autour de Z.</summary>
+    public Transform GetTransform()
+    {
+      if (Host is Wall) return new Transform(point, HandOrientation, FacingOrientation, XYZ.BasisZ);
+      return new Transform(point, new XYZ(Math.Cos(angle), Math.Sin(angle), 0), new XYZ(-Math.Sin(angle), Math.Cos(angle), 0), XYZ.BasisZ);
+    }
+    public Transform GetTotalTransform() { return GetTransform(); }
+    internal override void Transforme(Transform t)
+    {
+      point = t.OfPoint(point);
+      angle += Math.Atan2(t.BasisX.Y, t.BasisX.X);
+    }
 
     /// <summary>Perpendiculaire au mur hôte, à gauche de son sens de tracé (à droite si la porte est retournée).</summary>
     public XYZ FacingOrientation
@@ -114,6 +155,14 @@ namespace Autodesk.Revit.DB
     {
       var mur = Host as Wall;
       var s = Symbol;
+      if (mur == null && s != null && vueProprietaireId != ElementId.InvalidElementId)
+      {
+        // symbole posé dans une vue : un cartouche s'étend depuis son point, une annotation autour de lui
+        bool cartouche = categorieId == new ElementId(BuiltInCategory.OST_TitleBlocks);
+        double x0 = cartouche ? 0 : -s.largeur / 2, y0 = cartouche ? 0 : -s.hauteur / 2;
+        var t = GetTransform();
+        return BoundingBoxXYZ.De(new[] { new XYZ(x0, y0, 0), new XYZ(x0 + s.largeur, y0, 0), new XYZ(x0 + s.largeur, y0 + s.hauteur, 0), new XYZ(x0, y0 + s.hauteur, 0) }.Select(t.OfPoint));
+      }
       if (mur == null || s == null) return BoundingBoxXYZ.De(new[] { point });
       var h = HandOrientation * (s.largeur / 2);
       var f = FacingOrientation * (mur.WallType.Width / 2);
@@ -127,7 +176,9 @@ namespace Autodesk.Revit.DB
       if (o["hote"] != null) hoteId = Modele.Id(o["hote"]);
       retournee = (bool?)o["retournee"] ?? false;
       miroir = (bool?)o["miroir"] ?? false;
+      angle = ((double?)o["rotation"] ?? 0) * Math.PI / 180;
       if (categorieId == ElementId.InvalidElementId && Symbol != null) categorieId = Symbol.categorieId;
+      if (Symbol != null) AjouteParametresDuSymbole(Symbol);
     }
     internal override string Decrit() { return base.Decrit() + " type=" + typeId + " point=" + point + (vueProprietaireId == ElementId.InvalidElementId ? "" : " vue=" + vueProprietaireId); }
   }
@@ -166,7 +217,12 @@ namespace Autodesk.Revit.DB
   {
     internal Curve ligne;
     internal double hauteur = 9;
+    internal bool delimitePieces = true;
     internal Wall() { categorieId = new ElementId(BuiltInCategory.OST_Walls); }
+    internal override IEnumerable<Parameter> ParametresCalcules()
+    {
+      yield return Calcule(BuiltInParameter.WALL_ATTR_ROOM_BOUNDING, "Délimitation de pièce", StorageType.Integer, () => delimitePieces ? 1 : 0, v => delimitePieces = (int)v != 0);
+    }
     public WallType WallType { get { return Document.GetElement(typeId) as WallType; } }
     public override Location Location { get { return new LocationCurve(() => ligne, c => { Modifie(); ligne = c; }); } }
     internal XYZ Direction { get { return (ligne.GetEndPoint(1) - ligne.GetEndPoint(0)).Normalize(); } }
@@ -198,6 +254,7 @@ namespace Autodesk.Revit.DB
       XYZ debut = Modele.Point(o["debut"]), fin = Modele.Point(o["fin"]);
       ligne = Line.CreateBound(new XYZ(debut.X, debut.Y, z), new XYZ(fin.X, fin.Y, z));
       hauteur = (double?)o["hauteur"] ?? hauteur;
+      delimitePieces = (bool?)o["delimitePieces"] ?? true;
     }
   }
 
@@ -218,12 +275,16 @@ namespace Autodesk.Revit.DB
       if (elements.Values.OfType<Family>().Any(f => f.Name == nom)) return false;
       var categorie = new ElementId((BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), lignes.First(l => l.Key == "categorie").Value));
       famille = Ajoute(new Family { nom = nom, categorieId = categorie });
+      var parametres = lignes.Where(l => l.Key == "parametre").Select(l => l.Value.Split('=')).Select(p =>
+        new KeyValuePair<string, ParameterType>(p[0].Trim(), (ParameterType)Enum.Parse(typeof(ParameterType), p[1].Trim()))).ToList();
       foreach (var type in lignes.Where(l => l.Key == "type"))
       {
-        FamilySymbol symbole = categorie == new ElementId(BuiltInCategory.OST_RoomTags) ? new RoomTagType() : new FamilySymbol();
+        FamilySymbol symbole = categorie == new ElementId(BuiltInCategory.OST_RoomTags) ? new RoomTagType()
+          : categorie == new ElementId(BuiltInCategory.OST_MEPSpaceTags) ? (FamilySymbol)new Mechanical.SpaceTagType() : new FamilySymbol();
         symbole.nom = type.Value;
         symbole.familleId = famille.Id;
         symbole.categorieId = categorie;
+        symbole.parametresOccurrence = parametres.ToList();
         Ajoute(symbole);
       }
       return true;

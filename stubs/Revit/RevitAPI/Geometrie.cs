@@ -93,6 +93,9 @@ namespace Autodesk.Revit.DB
 
   public abstract class GeometryObject { }
 
+  /// <summary>Plan (le code ne fait que le nommer).</summary>
+  public class Plane : GeometryObject { internal Plane() { } }
+
   public enum SetComparisonResult { Disjoint = 2, Overlap = 4, Subset = 8, Superset = 16, Equal = 64 }
 
   public class IntersectionResult
@@ -117,6 +120,9 @@ namespace Autodesk.Revit.DB
 
   public abstract class Curve : GeometryObject
   {
+    /// <summary>La référence de la courbe quand un élément la porte (sa courbe géométrique), sinon null.</summary>
+    public Reference Reference { get; private set; }
+    internal Curve AvecReference(Element element) { var c = (Curve)MemberwiseClone(); c.Reference = new Reference(element, c); return c; }
     public abstract XYZ GetEndPoint(int i);
     public abstract double Length { get; }
     public abstract IList<XYZ> Tessellate();

@@ -2,7 +2,11 @@
 //   { "titre": "...", "chemin": "C:\\...\\Projet.rvt", "vueActive": 10, "selection": [12, 13],
 //     "elements": [ { "id": 1, "classe": "Level", "nom": "RDC", "elevation": 0 }, ... ] }
 // Chaque élément nomme sa classe de l'API ; les clés communes sont lues ici (nom, categorie, niveau,
-// type, vue, uniqueId, parametres), les autres par la classe elle-même (Element.Lit).
+// type, vue, uniqueId, parametres), les autres par la classe elle-même (Element.Lit, et le haut de chaque
+// fichier : Vues.cs, Feuilles.cs, Annotations.cs, Familles.cs, Pieces.cs, Modelisation.cs, Topologie.cs).
+// La valeur d'un paramètre partagé (SharedParameterElement) lié à la catégorie de l'élément se range sous sa
+// définition : tous les éléments de la catégorie, même créés ensuite, portent alors ce paramètre.
+// À la racine, "unites" donne les unités d'affichage (Unites.cs).
 // Longueurs et coordonnées en pieds, l'unité interne de Revit.
 using System;
 using System.Collections.Generic;
@@ -22,6 +26,8 @@ namespace Autodesk.Revit.DB
       var racine = JObject.Parse(File.ReadAllText(chemin));
       var doc = new Document(application, (string)racine["titre"] ?? Path.GetFileNameWithoutExtension(chemin), (string)racine["chemin"] ?? chemin);
       doc.dossierModele = Path.GetDirectoryName(Path.GetFullPath(chemin));
+      foreach (var u in (racine["unites"] as JObject ?? new JObject()).Properties())
+        doc.unitesAffichage[(UnitType)Enum.Parse(typeof(UnitType), u.Name)] = (DisplayUnitType)Enum.Parse(typeof(DisplayUnitType), (string)u.Value);
       // "schemas": [ { "guid": "...", "nom": "...", "vendeur": "...", "champs": { "FP": "Boolean" } } ]
       foreach (JObject sc in racine["schemas"] ?? new JArray())
         ExtensibleStorage.Schema.Enregistre(new ExtensibleStorage.Schema(Guid.Parse((string)sc["guid"]), (string)sc["nom"], (string)sc["vendeur"],
@@ -35,9 +41,11 @@ namespace Autodesk.Revit.DB
         doc.Ajoute(e, (int?)o["id"] ?? 0);
         lus.Add(new KeyValuePair<Element, JObject>(e, o));
       }
-      // les références entre éléments sont lues une fois tous les éléments rangés
-      foreach (var kv in lus) LitCommun(kv.Key, kv.Value);
-      foreach (var kv in lus) kv.Key.Lit(kv.Value);
+      // les références entre éléments sont lues une fois tous les éléments rangés ; les paramètres partagés
+      // d'abord, pour que la valeur d'un paramètre lié à la catégorie d'un élément se range sous leur définition
+      foreach (var kv in lus.Where(k => k.Key is SharedParameterElement)) { LitCommun(kv.Key, kv.Value); kv.Key.Lit(kv.Value); }
+      foreach (var kv in lus.Where(k => !(k.Key is SharedParameterElement))) LitCommun(kv.Key, kv.Value);
+      foreach (var kv in lus.Where(k => !(k.Key is SharedParameterElement))) kv.Key.Lit(kv.Value);
       doc.vueActive = doc.GetElement(Id(racine["vueActive"])) as View;
       doc.selection = (racine["selection"] ?? new JArray()).Select(Id).ToList();
       return doc;
@@ -81,6 +89,15 @@ namespace Autodesk.Revit.DB
         else if (valeur.Type == JTokenType.Integer && typeParam != ParameterType.Length) { stockage = StorageType.Integer; v = (int)valeur; }
         else if (valeur.Type == JTokenType.Float || valeur.Type == JTokenType.Integer) { stockage = StorageType.Double; v = (double)valeur; }
         else { stockage = StorageType.String; v = (string)valeur; }
+        // un paramètre partagé lié à la catégorie de l'élément garde sa définition
+        var partage = e.Document.elements.Values.OfType<SharedParameterElement>().FirstOrDefault(s => s.definition != null && s.definition.Name == p.Name && s.categoriesLiees.Contains(e.categorieId));
+        if (partage != null)
+        {
+          var d = partage.definition;
+          e.valeurs[d] = d.Stockage == StorageType.String ? (object)(string)valeur : d.Stockage == StorageType.Integer ? (object)(int)valeur
+            : d.Stockage == StorageType.Double ? (object)(double)valeur : Id(valeur is JObject ? valeur["id"] : valeur);
+          continue;
+        }
         // un paramètre intégré nommé par sa clé (ALL_MODEL_CODE...) reprend la définition que l'élément porte déjà
         BuiltInParameter bip;
         if (!Enum.TryParse(p.Name, out bip)) bip = BuiltInParameter.INVALID;

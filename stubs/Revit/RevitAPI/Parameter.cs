@@ -54,9 +54,11 @@ namespace Autodesk.Revit.DB
       get
       {
         var interne = Definition as InternalDefinition;
-        return interne != null ? new ElementId(interne.BuiltInParameter) : new ElementId(Math.Abs(Definition.Name.GetHashCode() % 1000000) + 1000000);
+        return interne != null && interne.BuiltInParameter != BuiltInParameter.INVALID ? new ElementId(interne.BuiltInParameter) : IdDuNom(Definition.Name);
       }
     }
+    /// <summary>L'identifiant d'un paramètre non intégré, tiré de son nom (le même partout où il est porté).</summary>
+    internal static ElementId IdDuNom(string nom) { return new ElementId(Math.Abs(nom.GetHashCode() % 1000000) + 1000000); }
 
     internal object Valeur
     {
@@ -67,7 +69,7 @@ namespace Autodesk.Revit.DB
         return Element.valeurs.TryGetValue(Definition, out v) ? v : null;
       }
     }
-    bool Ecrit(object valeur)
+    internal bool Ecrit(object valeur)
     {
       if (IsReadOnly) return false;
       Element.Modifie();
@@ -80,7 +82,7 @@ namespace Autodesk.Revit.DB
     public int AsInteger() { return StorageType == StorageType.Integer && Valeur != null ? Convert.ToInt32(Valeur, CultureInfo.InvariantCulture) : 0; }
     public ElementId AsElementId() { return StorageType == StorageType.ElementId ? (Valeur as ElementId ?? ElementId.InvalidElementId) : ElementId.InvalidElementId; }
 
-    /// <summary>La valeur comme l'interface la montre : longueurs en cm, surfaces en m², éléments par leur nom.</summary>
+    /// <summary>La valeur comme l'interface la montre : longueurs en cm, surfaces en m², éléments par leur nom (« Aucun(e) » sans élément).</summary>
     public string AsValueString()
     {
       switch (StorageType)
@@ -91,6 +93,7 @@ namespace Autodesk.Revit.DB
           if (Definition.ParameterType == ParameterType.YesNo) return AsInteger() != 0 ? "Oui" : "Non";
           return AsInteger().ToString(CultureInfo.CurrentCulture);
         case StorageType.ElementId:
+          if (AsElementId() == ElementId.InvalidElementId) return "Aucun(e)";
           var e = Element.Document == null ? null : Element.Document.GetElement(AsElementId());
           return e == null ? null : e.Name;
         default:

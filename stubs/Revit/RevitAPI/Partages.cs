@@ -148,10 +148,38 @@ namespace Autodesk.Revit.DB
   public enum TagMode { TM_ADDBY_CATEGORY, TM_ADDBY_MULTICATEGORY, TM_ADDBY_MATERIAL }
   public enum TagOrientation { Horizontal, Vertical }
 
+  /// <summary>Référence à un élément, ou à la courbe géométrique qu'il porte (Curve.Reference).</summary>
   public class Reference
   {
     public Reference(Element element) { Element = element; }
+    internal Reference(Element element, Curve courbe) { Element = element; Courbe = courbe; }
     internal Element Element { get; private set; }
+    internal Curve Courbe { get; private set; }
+    /// <summary>Le point que mesure une cote : le milieu de la courbe, sinon l'emplacement de l'élément, sinon le centre de sa boîte.</summary>
+    internal XYZ Position
+    {
+      get
+      {
+        var courbeLigne = Courbe ?? (Element is CurveElement ? ((CurveElement)Element).courbe : null);
+        if (courbeLigne != null) return courbeLigne.Evaluate(0.5, true);
+        var point = Element.Location as LocationPoint;
+        if (point != null) return point.Point;
+        var courbe = Element.Location as LocationCurve;
+        if (courbe != null) return courbe.Curve.Evaluate(0.5, true);
+        var boite = Element.get_BoundingBox(null);
+        return boite == null ? XYZ.Zero : (boite.Min + boite.Max) / 2;
+      }
+    }
+  }
+
+  public class ReferenceArray : IEnumerable<Reference>
+  {
+    readonly List<Reference> references = new List<Reference>();
+    public ReferenceArray() { }
+    public int Size { get { return references.Count; } }
+    public void Append(Reference reference) { references.Add(reference); }
+    public IEnumerator<Reference> GetEnumerator() { return references.GetEnumerator(); }
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
   }
 
   public class IndependentTag : Element

@@ -1,6 +1,10 @@
 // Remplaçant de l'API Revit (hôte absent de ces machines) : transactions, sous-transactions et groupes.
 // Chacun prend l'état du document au démarrage ; RollBack, ou une fin sans validation, le remet en place.
+// Les avertissements que les opérations postent pendant une transaction passent, à sa validation, par le
+// préprocesseur d'échecs qu'elle porte ; ceux qu'il laisse sont « montrés » (gardés dans le document).
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
@@ -8,7 +12,7 @@ namespace Autodesk.Revit.DB
 
   public abstract class TransactionBase : IDisposable
   {
-    readonly Document document;
+    internal readonly Document document;
     Document.Etat etat;
     readonly bool modifie;
     protected TransactionBase(Document document, string nom, bool modifie) { this.document = document; Nom = nom; this.modifie = modifie; }
@@ -42,10 +46,23 @@ namespace Autodesk.Revit.DB
     FailureHandlingOptions options = new FailureHandlingOptions();
     public Transaction(Document document) : base(document, null, true) { }
     public Transaction(Document document, string nom) : base(document, nom, true) { }
-    public TransactionStatus Start() { return Debut(null); }
-    public TransactionStatus Start(string nom) { return Debut(nom); }
-    public TransactionStatus Commit() { return Fin(true); }
-    public TransactionStatus RollBack() { return Fin(false); }
+    public TransactionStatus Start() { document.avertissements.Clear(); return Debut(null); }
+    public TransactionStatus Start(string nom) { document.avertissements.Clear(); return Debut(nom); }
+    /// <summary>Valide, après avoir passé les avertissements au préprocesseur ; il peut aussi demander l'annulation.</summary>
+    public TransactionStatus Commit()
+    {
+      var messages = document.avertissements.Select(a => new FailureMessageAccessor(a)).ToList();
+      document.avertissements.Clear();
+      if (messages.Count > 0 && options.preprocesseur != null)
+      {
+        var acces = new FailuresAccessor(messages);
+        if (options.preprocesseur.PreprocessFailures(acces) == FailureProcessingResult.ProceedWithRollBack) return Fin(false);
+        messages = acces.messages;
+      }
+      document.avertissementsMontres.AddRange(messages.Select(m => m.GetDescriptionText()));
+      return Fin(true);
+    }
+    public TransactionStatus RollBack() { document.avertissements.Clear(); return Fin(false); }
     public string GetName() { return Nom; }
     public FailureHandlingOptions GetFailureHandlingOptions() { return options; }
     public void SetFailureHandlingOptions(FailureHandlingOptions o) { options = o; }
@@ -76,5 +93,52 @@ namespace Autodesk.Revit.DB
     public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor p) { preprocesseur = p; return this; }
   }
 
-  public interface IFailuresPreprocessor { }
+  public enum FailureSeverity { None, Warning, Error, DocumentCorruption }
+  public enum FailureProcessingResult { Continue, ProceedWithCommit, WaitForUserInput, ProceedWithRollBack }
+
+  /// <summary>Ce qu'un préprocesseur d'échecs reçoit à la validation d'une transaction.</summary>
+  public interface IFailuresPreprocessor
+  {
+    FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor);
+  }
+
+  public class FailureMessageAccessor
+  {
+    readonly string texte;
+    internal FailureMessageAccessor(string texte) { this.texte = texte; }
+    /// <summary>Les opérations du remplaçant ne postent que des avertissements.</summary>
+    public FailureSeverity GetSeverity() { return FailureSeverity.Warning; }
+    public string GetDescriptionText() { return texte; }
+  }
+
+  public class FailuresAccessor
+  {
+    internal readonly List<FailureMessageAccessor> messages;
+    internal FailuresAccessor(List<FailureMessageAccessor> messages) { this.messages = messages.ToList(); }
+    public IList<FailureMessageAccessor> GetFailureMessages() { return messages.ToList(); }
+    public void DeleteWarning(FailureMessageAccessor message) { messages.Remove(message); }
+  }
+
+  public partial class Document
+  {
+    internal readonly List<string> avertissements = new List<string>();
+    internal readonly List<string> avertissementsMontres = new List<string>();
+
+    /// <summary>Comme Revit, avertit d'une ligne presque (mais pas tout à fait) alignée sur un axe de la vue.</summary>
+    internal void AvertitSiHorsAxe(Curve courbe, View vue)
+    {
+      var ligne = courbe as Line;
+      if (ligne == null) return;
+      var d = ligne.Direction;
+      foreach (var axe in new[] { vue == null ? XYZ.BasisX : vue.RightDirection, vue == null ? XYZ.BasisY : vue.UpDirection })
+      {
+        var ecart = Math.Asin(Math.Min(1, Math.Abs(d.CrossProduct(axe).Z)));
+        if (ecart > 1e-6 && ecart < 0.2 * Math.PI / 180 && Math.Abs(d.DotProduct(axe)) > 0.5)
+        {
+          avertissements.Add("Ligne légèrement hors axe ; elle peut provoquer des imprécisions.");
+          return;
+        }
+      }
+    }
+  }
 }

@@ -2,7 +2,7 @@
 // Il lit le manifeste des compléments, lance le démarrage de chaque application, ouvre le modèle,
 // reprend la sélection et la vue active qu'il nomme, exécute la commande demandée et montre ce
 // qu'elle a laissé dans le modèle.
-//   mono RevitHost.exe <manifeste.addin> <modele.json> <Espace.Commande>
+//   mono RevitHost.exe <manifeste.addin> <modele.json> <[Assemblage:]Espace.Commande>
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,10 +46,15 @@ namespace RevitHost
       return new UIApplication(application);
     }
 
-    /// <summary>Exécute une commande du manifeste sur le document actif.</summary>
+    /// <summary>
+    /// Exécute une commande du manifeste sur le document actif : "Espace.Classe", ou
+    /// "Assemblage:Espace.Classe" quand deux assemblages tiennent la même classe.
+    /// </summary>
     public static Result Execute(List<Entree> manifeste, UIApplication uiapp, string classe, out string message)
     {
-      var entree = manifeste.FirstOrDefault(e => e.Type == "Command" && e.Classe == classe);
+      var morceaux = classe.Split(':');
+      var entree = manifeste.FirstOrDefault(e => e.Type == "Command" && e.Classe == morceaux.Last()
+        && (morceaux.Length == 1 || Path.GetFileNameWithoutExtension(e.Assemblage) == morceaux[0]));
       if (entree == null) throw new ArgumentException("Le manifeste ne nomme pas la commande " + classe);
       message = "";
       return ((IExternalCommand)entree.Cree()).Execute(new ExternalCommandData(uiapp), ref message, new ElementSet());
