@@ -17,6 +17,7 @@ static class Fenetres
   public static T Pendant<T>(Func<T> action, Action<Form> reponse)
   {
     Form traitee = null;
+    Exception erreur = null;
     var minuterie = new Timer { Interval = 50 };
     minuterie.Tick += (s, e) =>
     {
@@ -24,11 +25,19 @@ static class Fenetres
       if (devant == null || devant == traitee) return;
       traitee = devant;
       // hors du battement de la minuterie, pour qu'une fenêtre ouverte par la réponse soit menée à son tour
-      devant.BeginInvoke(new Action(() => reponse(devant)));
+      devant.BeginInvoke(new Action(() =>
+      {
+        // une erreur de la réponse ferme la fenêtre, puis se relève une fois l'action rendue
+        try { reponse(devant); }
+        catch (Exception ex) { erreur = erreur ?? ex; devant.Close(); }
+      }));
     };
     minuterie.Start();
-    try { return action(); }
+    T resultat;
+    try { resultat = action(); }
     finally { minuterie.Stop(); minuterie.Dispose(); }
+    if (erreur != null) throw new InvalidOperationException("La réponse à la fenêtre a échoué.", erreur);
+    return resultat;
   }
 
   /// <summary>"Titre : texte" d'une boîte de message, le titre seul pour une autre fenêtre.</summary>

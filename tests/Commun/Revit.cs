@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -22,7 +23,14 @@ static class Revit
 
   static Revit()
   {
-    TaskDialog.Affichage = td => { Messages.Add(td.Title + " : " + td.MainInstruction); return Reponse; };
+    TaskDialog.Affichage = td =>
+    {
+      Messages.Add(td.Title + " : " + string.Join("\n", new[] { td.MainInstruction, td.MainContent }.Where(t => !string.IsNullOrEmpty(t))));
+      // la réponse choisie si la boîte offre ce bouton, sinon Annuler ou OK
+      TaskDialogCommonButtons bouton;
+      if (Enum.TryParse(Reponse.ToString(), out bouton) && td.CommonButtons.HasFlag(bouton)) return Reponse;
+      return td.CommonButtons.HasFlag(TaskDialogCommonButtons.Cancel) ? TaskDialogResult.Cancel : TaskDialogResult.Ok;
+    };
   }
 
   /// <summary>Exécute la commande sur le document ; chaque fenêtre ouverte passe par 'fenetre'.</summary>

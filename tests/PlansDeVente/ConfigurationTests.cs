@@ -73,17 +73,21 @@ public class ConfigurationTests : EssaiPlansDeVente
   {
     Ouvre();
     Assert.True(Init());
+    var logements = new List<string>();
+    bool presentationsPossibles = true;
     var d = Dialogue(f =>
     {
       Choisit(f, "PDV-00");
       Fenetres.Clique(f, "bt_nouveau");
       f.cb_paramIdLgt.SelectedItem = "Logement";
-      Assert.Equal(new[] { "A01", "A02", "B01" }, f.clb_appts.Items.Cast<string>());
+      logements.AddRange(f.clb_appts.Items.Cast<string>());
       Coche(f.clb_appts, "A02");
-      // sans plan déjà créé, rien à mettre en page
-      Assert.False(f.bt_presentations.Enabled);
+      presentationsPossibles = f.bt_presentations.Enabled;
       Fenetres.Clique(f, "bt_plans");
     });
+    // les logements de l'hôte et du lien ; sans plan déjà créé, rien à mettre en page
+    Assert.Equal(new[] { "A01", "A02", "B01", "C01" }, logements);
+    Assert.False(presentationsPossibles);
     Assert.Equal(DialogResult.Yes, d.DialogResult);
     Assert.Equal(1, d.modeProduction);
     Assert.Equal(new[] { "A02" }, MesDonnees.apptATraiter);
@@ -132,6 +136,7 @@ public class ConfigurationTests : EssaiPlansDeVente
     {
       t.Start();
       doc.Delete(new FilteredElementCollector(doc).OfClass(typeof(SpatialElement)).ToElementIds());
+      doc.Delete(new FilteredElementCollector(doc).OfClass(typeof(RevitLinkInstance)).ToElementIds());
       t.Commit();
     }
     Assert.False(Init());

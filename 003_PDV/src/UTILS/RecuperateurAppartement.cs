@@ -91,7 +91,9 @@ namespace UTILS
                 }
 
                 // appartementparam carries over from an earlier document when this one has no
-                // element; if none was ever found, the Definition access throws.
+                // element; while none has been found, the document is skipped.
+                if (appartementparam == null)
+                    continue;
                 List<SpatialElement> roomListSet = new FilteredElementCollector(docTemp).OfClass(typeof(SpatialElement)).OfCategory(roomCat).Cast<SpatialElement>().Where(e => e.get_Parameter(appartementparam.Definition).AsString() == appt).ToList();
 
                 if (roomListSet.Count > 0)

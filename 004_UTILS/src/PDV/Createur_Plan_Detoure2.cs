@@ -1231,6 +1231,7 @@ namespace PDV
             foreach (ElementId id in idAEliminer)
             {
                 listeContours.Remove(id);
+                echu.Remove(id);
             }
 
             // Calcul de la surface totale des pieces
@@ -2173,8 +2174,8 @@ namespace PDV
                 double percentRuns = UnitUtils.ConvertToInternalUnits(20, DisplayUnitType.DUT_CENTIMETERS);
                 XYZ sommetDecTemp = cl.First().Evaluate(cl.First().GetEndParameter(0) + percentRuns, false);
                 XYZ sommetArrTemp = cl.First().Evaluate(cl.First().GetEndParameter(1) - percentRuns, false);
-                XYZ sommetDecPlan = cl.First().Evaluate(cl.First().GetEndParameter(0) + percentRuns, false);
-                XYZ sommetArrPlan = cl.First().Evaluate(cl.First().GetEndParameter(1) - percentRuns, false);
+                XYZ sommetDecPlan = cl.Last().Evaluate(cl.Last().GetEndParameter(0) + percentRuns, false);
+                XYZ sommetArrPlan = cl.Last().Evaluate(cl.Last().GetEndParameter(1) - percentRuns, false);
 
                 List<XYZ> sommetDepLst = new List<XYZ>() { firstCurve_P0, firstCurve_P1, lastCurve_P0, lastCurve_P1 };
                 List<XYZ> sommetArrLst = new List<XYZ>() { sommetDecTemp, sommetArrTemp, sommetDecPlan, sommetArrPlan };
