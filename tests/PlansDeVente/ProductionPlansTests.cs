@@ -25,31 +25,9 @@ public class ProductionPlansTests : EssaiPlansDeVente, IDisposable
 
   public void Dispose() { serveur.Close(); }
 
-  /// <summary>Le dialogue ouvre une configuration du gabarit, choisit les logements et les options, et lance les plans.</summary>
-  IHM_PDV DemandePlans(Action<IHM_PDV> options, params string[] logements)
-  {
-    Assert.True(Init());
-    var d = Dialogue(f =>
-    {
-      Choisit(f, "PDV-00");
-      Fenetres.Clique(f, "bt_nouveau");
-      f.cb_paramIdLgt.SelectedItem = "Logement";
-      Coche(f.clb_appts, logements);
-      options(f);
-      Fenetres.Clique(f, "bt_plans");
-    });
-    Assert.Equal(1, d.modeProduction);
-    return d;
-  }
+  void DemandePlans(Action<IHM_PDV> options, params string[] logements) { Assert.Equal(1, Demande("bt_plans", options, logements).modeProduction); }
 
-  /// <summary>Ce que la commande fait du mode 1 après la confirmation des crédits ; faux si un contrôle l'arrête.</summary>
-  bool Produit()
-  {
-    var createur = new Createur_Plan_Detoure2(uiapp, uiapp.ActiveUIDocument, doc);
-    createur.checkBeforeProduction();
-    if (!WARNINGS.showWarnings(createur._msgWarnings, false) || !WARNINGS.showWarnings(createur._msgErrors, true)) return false;
-    return createur.CreerContours();
-  }
+  bool Produit() { return ProduitPlans(); }
 
   List<ViewPlan> PlansCrees()
   {
@@ -78,6 +56,8 @@ public class ProductionPlansTests : EssaiPlansDeVente, IDisposable
     Assert.Equal(new[] { "-0.5 -0.5 30.25 30.5", "29.75 -0.5 60.5 30.5", "29.75 -0.5 60.5 30.5", "69.5 -0.5 100.5 20.5" }, plans.Select(Cadrage));
     // une étiquette par pièce du logement au niveau du plan, et deux cotes par pièce
     Assert.All(plans, v => Assert.Equal(3, new FilteredElementCollector(doc, v.Id).OfClass(typeof(SpatialElementTag)).Count()));
+    // du type d'étiquette le plus employé dans le plan du gabarit
+    Assert.All(plans, v => Assert.All(new FilteredElementCollector(doc, v.Id).OfClass(typeof(RoomTag)).Cast<RoomTag>(), t => Assert.Equal("Nom et numéro", t.RoomTagType.Name)));
     Assert.All(plans, v => Assert.Equal(6, new FilteredElementCollector(doc, v.Id).OfClass(typeof(Dimension)).Count()));
     // chaque plan a été compté au serveur
     Assert.Equal("Jeton invalide ou expiré, veuillez vous reconnecter.", RalneFen_Environnement.GLOBALDATA.SI.Response);

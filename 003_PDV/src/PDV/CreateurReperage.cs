@@ -228,6 +228,7 @@ namespace PDV
 
                         }
                     }//Fin copie paramètre VuePlanReperage vers le plan de présentation
+                    monViewCree = null;
 
 
 

@@ -343,9 +343,8 @@ namespace UTILS
                         int count = DictRoomTag[rt.RoomTagType.Id] + 1;
                         DictRoomTag[rt.RoomTagType.Id] = count;
                     }
-                    DictRoomTag.OrderBy(kvp => kvp.Value);
-                    // The type taken is the first key in dictionary order.
-                    rTagType = (RoomTagType)documentHote.GetElement(DictRoomTag.Keys.First());
+                    // The type taken is the one used most often.
+                    rTagType = (RoomTagType)documentHote.GetElement(DictRoomTag.OrderBy(kvp => kvp.Value).Reverse().First().Key);
                 }
 
                 var allST = new FilteredElementCollector(documentHote, ListPlans.First().ViewId).OfClass(typeof(SpatialElementTag))
@@ -362,8 +361,7 @@ namespace UTILS
                         int count = DictSpaceTag[rt.SpaceTagType.Id] + 1;
                         DictSpaceTag[rt.SpaceTagType.Id] = count;
                     }
-                    DictSpaceTag.OrderBy(kvp => kvp.Value);
-                    sTagType = (SpaceTagType)documentHote.GetElement(DictSpaceTag.Keys.First());
+                    sTagType = (SpaceTagType)documentHote.GetElement(DictSpaceTag.OrderBy(kvp => kvp.Value).Reverse().First().Key);
                 }
 
                 //récupérer les type de cotes par défaut

@@ -421,11 +421,11 @@ namespace PDV
                                 vIdPlan = vlist;
                                 UTILS.GestionnaireStreamWriter.EcritStreamWriter("\n\t\t -Ajout de la vue principale");
                                 vPport = null;
-                                // The viewport takes the template plan's viewport type. Its title
-                                // is then set to the template's viewport name.
+                                // The viewport takes the template plan's viewport type, read from
+                                // the template viewport's family-and-type parameter.
                                 int isvpOk = UTILS.UTILS_presentation.AjouteSurFeuille(documentHote, vs, vlist, center, 1, out vPport,
                                     UTILS.RecuperateurPresentation.ListPlans.First().GetTypeId());
-                                if (vPport != null) vPport.get_Parameter(BuiltInParameter.VIEWPORT_VIEW_NAME).Set(UTILS.RecuperateurPresentation.vpTemplate);
+                                if (vPport != null) vPport.get_Parameter(BuiltInParameter.ELEM_FAMILY_AND_TYPE_PARAM).Set(UTILS.RecuperateurPresentation.vpTemplate);
 
                             }
 
