@@ -179,7 +179,6 @@ public class ConfigurationTests : EssaiPlansDeVente
   public void Sans_connexion_la_commande_s_arrete_a_son_controle()
   {
     Ouvre();
-    RalneFen_Environnement.GLOBALDATA.SI = new Security.SecuredInterface("http://127.0.0.1:9/", "licence");
     Assert.Equal(Result.Cancelled, Revit.Lance(new ElreRex_PDV(), doc));
     Assert.Equal(new[] { "LanbeVan : Veuillez vous connectez pour pouvoir utiliser le plugin" }, Revit.Messages);
   }

@@ -17,6 +17,13 @@ public abstract class EssaiPlansDeVente
   protected Document doc;
   protected UIApplication uiapp;
 
+  /// <summary>Un utilisateur déconnecté (aucun serveur n'écoute) qui répond oui aux questions.</summary>
+  protected EssaiPlansDeVente()
+  {
+    RalneFen_Environnement.GLOBALDATA.SI = new Security.SecuredInterface("http://127.0.0.1:9/", "licence");
+    Revit.Reponse = TaskDialogResult.Yes;
+  }
+
   protected void Ouvre(string fichier = "pdv.json")
   {
     doc = Revit.Ouvre(fichier);

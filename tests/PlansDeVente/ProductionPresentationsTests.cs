@@ -11,12 +11,6 @@ using View = Autodesk.Revit.DB.View;
 
 public class ProductionPresentationsTests : EssaiPlansDeVente
 {
-  public ProductionPresentationsTests()
-  {
-    RalneFen_Environnement.GLOBALDATA.SI = new Security.SecuredInterface("http://127.0.0.1:9/", "licence");
-    Revit.Reponse = TaskDialogResult.Yes;
-  }
-
   /// <summary>Les plans de ces logements (mode 1), puis les présentations demandées (mode 3) avec ces options.</summary>
   bool Presentations(string[] plans, string[] presentations, Action<IHM_PDV> options)
   {
@@ -82,7 +76,9 @@ public class ProductionPresentationsTests : EssaiPlansDeVente
       Assert.Equal(UnitUtils.ConvertToInternalUnits(6 * (2 + 3 * (i + 1)), DisplayUnitType.DUT_MILLIMETERS), boite.Max.Y - boite.Min.Y, 6);
       Assert.Single(Sur<TextNote>(feuilles[i]));
       Assert.Single(Sur<DetailCurve>(feuilles[i]));
-      Assert.Single(Sur<FamilyInstance>(feuilles[i]).Where(fi => fi.Name == "Rose des vents"));
+      // la rose des vents du gabarit, tournée vers le nord vrai du projet (20° à l'est du nord du projet)
+      var rose = Sur<FamilyInstance>(feuilles[i]).Single(fi => fi.Symbol.FamilyName == "Rose des vents").GetTransform().BasisY;
+      Assert.Equal(70, Math.Round(Math.Atan2(rose.Y, rose.X) * 180 / Math.PI, 6));
     }
   }
 

@@ -326,6 +326,9 @@ namespace UTILS_layout
             DATA_Interface.param_niveau = cb_paramNiveau.SelectedItem as string ?? "";
             DATA_Interface.IA_nom_lgt = cb_IAnomLgt.Checked;
             DATA_Interface.param_nom_lgt = cb_paramNomLgt.SelectedItem as string ?? "";
+            // The template is read again with these choices: it looks for the compass rose only when asked.
+            RecuperateurPresentation.reset();
+            RecuperateurPresentation.RecupereModele(selectedVS);
 
             MesDonnees.apptATraiter = DATA_Interface.selectedAppts.ToList();
             MesDonnees.pieceOuEspace = DATA_Interface.roomCat;
