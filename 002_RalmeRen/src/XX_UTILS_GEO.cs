@@ -44,7 +44,7 @@ namespace RalmeRen
             Geometry surface = fabrique.CreatePolygon();
             foreach (CurveLoop boucle in boucles)
             {
-                List<Coordinate> points = boucle.SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).Select(p => new Coordinate(p.X, p.Y)).ToList();
+                List<Coordinate> points = boucle.SelectMany(c => c.Tessellate().Skip(1)).Select(p => new Coordinate(p.X, p.Y)).ToList();
                 points.Add(points[0]);
                 surface = surface.SymmetricDifference(fabrique.CreatePolygon(points.ToArray()));
             }

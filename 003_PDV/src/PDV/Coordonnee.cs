@@ -36,7 +36,7 @@ namespace PDV
         /// <param name="coord">NetTopologySuite.Geometries.Coordinate</param>
         internal Coordonnee(NetTopologySuite.Geometries.Coordinate coord)
         {
-            // Only X and Y are copied, so the Z of the GeoAPI coordinate is dropped and the point
+            // Only X and Y are copied, so the Z of the NetTopologySuite coordinate is dropped and the point
             // lives in plan.
             X = coord.X;
             Y = coord.Y;

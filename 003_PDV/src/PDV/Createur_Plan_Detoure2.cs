@@ -12,7 +12,6 @@ using Autodesk.Revit.DB.Events;
 using System.Runtime.InteropServices;
 using NetTopologySuite;
 using NetTopologySuite.Geometries;
-using NetTopologySuite.Geometries;
 using Line = Autodesk.Revit.DB.Line;
 using Path = System.IO.Path;
 using Plane = Autodesk.Revit.DB.Plane;
@@ -103,19 +102,6 @@ namespace PDV
 
             // Création ddes niveaux ghosts
             geNiv.creerNiveaux();
-
-            string messageT = "";
-            // Builds a debug listing of link level to host ghost level. The text is assembled here
-            // but never added to _messageDebug.
-            foreach (ElementId rlId in geNiv.guestsLevels.Keys)
-            {
-                messageT += "\n\r- Link: " + rlId;
-                foreach (var item in geNiv.guestsLevels[rlId])
-                {
-                    messageT += "\r\t- Niveau GUEST:" + item.Key.IntegerValue + " --- HOTE: " + item.Value.IntegerValue;
-                }
-            }
-
 
             // Listes de sortie stockées 
             int complet = 0;

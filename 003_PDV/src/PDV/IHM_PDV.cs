@@ -18,8 +18,6 @@ namespace UTILS_layout
     /// </summary>
     public partial class IHM_PDV : Form
     {
-        private UIApplication uiApp;
-        private UIDocument uidoc;
         private Document doc;
 
         internal bool isConform = false;
@@ -28,8 +26,6 @@ namespace UTILS_layout
 
         public IHM_PDV(UIApplication uuiApp, UIDocument uuidoc, Document udoc)
         {
-            uiApp = uuiApp;
-            uidoc = uuidoc;
             doc = udoc;
             InitializeComponent();
             AppliqueTextes();
@@ -148,7 +144,7 @@ namespace UTILS_layout
             DATA_Interface.load(vs);
             // load resets vsTpl through setDefault; the opened sheet is the template.
             DATA_Interface.vsTpl = selectedVS = vs;
-            RecuperateurPresentation.init(uiApp, uidoc, doc);
+            RecuperateurPresentation.reset();
             RecuperateurPresentation.RecupereModele(vs);
             afficheConfiguration();
             tc_options.Enabled = bt_continuer.Enabled = bt_quitter.Enabled = true;

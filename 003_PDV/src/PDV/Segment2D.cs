@@ -1,7 +1,6 @@
 using System;
 using NetTopologySuite.Geometries;
 using Autodesk.Revit.DB;
-using NetTopologySuite.Geometries;
 
 namespace PDV
 {

@@ -11,7 +11,6 @@ using NetTopologySuite.Geometries;
 using NetTopologySuite.Algorithm;
 using NetTopologySuite.Operation.Union;
 using Autodesk.Revit.UI.Selection;
-using NetTopologySuite.Geometries;
 
 namespace PDV
 {

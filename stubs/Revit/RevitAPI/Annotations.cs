@@ -11,10 +11,7 @@ namespace Autodesk.Revit.DB
 {
   public class Color
   {
-    public Color(byte rouge, byte vert, byte bleu) { Red = rouge; Green = vert; Blue = bleu; }
-    public byte Red { get; private set; }
-    public byte Green { get; private set; }
-    public byte Blue { get; private set; }
+    public Color(byte rouge, byte vert, byte bleu) { }
   }
 
   /// <summary>Style graphique ; ceux de la catégorie Lignes sont les styles de ligne.</summary>
@@ -127,9 +124,7 @@ namespace Autodesk.Revit.DB
     internal HorizontalTextAlignment alignement;
     internal TextNote() { categorieId = new ElementId(BuiltInCategory.OST_TextNotes); }
     public string Text { get { return texte; } set { Modifie(); texte = value; } }
-    public XYZ Coord { get { return position; } }
     public TextNoteType TextNoteType { get { return Document.GetElement(typeId) as TextNoteType; } }
-    public HorizontalTextAlignment HorizontalAlignment { get { return alignement; } }
     public static TextNote Create(Document doc, ElementId vueId, XYZ position, string texte, TextNoteOptions options)
     {
       return doc.Cree(new TextNote { vueProprietaireId = vueId, position = position, texte = texte, typeId = options.TypeId, alignement = options.HorizontalAlignment });

@@ -48,7 +48,6 @@ namespace Autodesk.Revit
 {
   namespace Exceptions
   {
-    public class ApplicationException : System.ApplicationException { public ApplicationException(string m) : base(m) { } }
     public class ArgumentException : System.ArgumentException { public ArgumentException(string m) : base(m) { } }
     public class InvalidOperationException : System.InvalidOperationException { public InvalidOperationException(string m) : base(m) { } }
     public class ModificationOutsideTransactionException : InvalidOperationException { public ModificationOutsideTransactionException(string m) : base(m) { } }

@@ -27,15 +27,12 @@ namespace Autodesk.Revit.DB
     FilteredElementCollector Ajoute(Func<Element, bool> f) { filtres.Add(f); return this; }
     public FilteredElementCollector OfClass(Type type) { return Ajoute(type.IsInstanceOfType); }
     public FilteredElementCollector OfCategory(BuiltInCategory categorie) { var id = new ElementId(categorie); return Ajoute(e => e.categorieId == id); }
-    public FilteredElementCollector OfCategoryId(ElementId id) { return Ajoute(e => e.categorieId == id); }
     public FilteredElementCollector WhereElementIsNotElementType() { return Ajoute(e => !(e is ElementType)); }
-    public FilteredElementCollector WhereElementIsElementType() { return Ajoute(e => e is ElementType); }
     public FilteredElementCollector OwnedByView(ElementId vueId) { return Ajoute(e => e.vueProprietaireId == vueId); }
     public FilteredElementCollector WherePasses(ElementFilter filtre) { return Ajoute(filtre.Passe); }
 
     public IList<Element> ToElements() { return this.ToList(); }
     public ICollection<ElementId> ToElementIds() { return this.Select(e => e.Id).ToList(); }
-    public Element FirstElement() { return this.FirstOrDefault(); }
     public int GetElementCount() { return this.Count(); }
     public IEnumerator<Element> GetEnumerator()
     {

@@ -37,7 +37,6 @@ namespace Autodesk.Revit.DB
     public string Title { get; internal set; }
     public string PathName { get; internal set; }
     public bool IsLinked { get; internal set; }
-    public bool IsFamilyDocument { get { return false; } }
     public Settings Settings { get; private set; }
     public ProjectInfo ProjectInformation { get { return elements.Values.OfType<ProjectInfo>().FirstOrDefault(); } }
     public View ActiveView { get { return vueActive; } }

@@ -161,11 +161,9 @@ namespace Autodesk.Revit.DB
         if (bic != BuiltInCategory.INVALID)
           parId[(int)bic] = new Category(new ElementId(bic), NomsCategories.Nom(bic), NomsCategories.Type(bic));
     }
-    public int Size { get { return parId.Count; } }
     public Category get_Item(BuiltInCategory bic) { return Trouve(new ElementId(bic)); }
     [System.Runtime.CompilerServices.IndexerName("Element")]
     public Category this[BuiltInCategory bic] { get { return get_Item(bic); } }
-    public Category get_Item(string nom) { return parId.Values.FirstOrDefault(c => c.Name == nom); }
     internal Category Trouve(ElementId id) { Category c; return id != null && parId.TryGetValue(id.IntegerValue, out c) ? c : null; }
     public IEnumerator<Category> GetEnumerator() { return parId.Values.GetEnumerator(); }
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
@@ -180,9 +178,6 @@ namespace Autodesk.Revit.DB
   public class ElementSet : IEnumerable<Element>
   {
     readonly List<Element> liste = new List<Element>();
-    public void Insert(Element e) { if (!liste.Contains(e)) liste.Add(e); }
-    public int Size { get { return liste.Count; } }
-    public bool IsEmpty { get { return liste.Count == 0; } }
     public IEnumerator<Element> GetEnumerator() { return liste.GetEnumerator(); }
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
   }

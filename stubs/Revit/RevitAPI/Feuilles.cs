@@ -49,7 +49,7 @@ namespace Autodesk.Revit.DB
       if (cartoucheTypeId != ElementId.InvalidElementId && (symbole == null || symbole.categorieId != new ElementId(BuiltInCategory.OST_TitleBlocks)))
         throw new Exceptions.ArgumentException("L'élément " + cartoucheTypeId + " n'est pas un type de cartouche.");
       var derniere = doc.elements.Values.OfType<ViewSheet>().LastOrDefault();
-      var numero = derniere == null ? "A101" : derniere.numero;
+      var numero = derniere == null ? "A100" : derniere.numero;
       do numero = Suivant(numero); while (doc.elements.Values.OfType<ViewSheet>().Any(f => f.numero == numero));
       var feuille = doc.Cree(new ViewSheet { numero = numero });
       if (symbole != null) doc.Cree(FamilyInstance.Nouvelle(symbole, XYZ.Zero, feuille.Id));
@@ -68,13 +68,6 @@ namespace Autodesk.Revit.DB
     internal override string Decrit() { return GetType().Name + " " + Id + " \"" + numero + " - " + Name + "\""; }
   }
 
-  public class Outline
-  {
-    public Outline(XYZ min, XYZ max) { MinimumPoint = min; MaximumPoint = max; }
-    public XYZ MinimumPoint { get; set; }
-    public XYZ MaximumPoint { get; set; }
-  }
-
   /// <summary>Fenêtre qui place une vue sur une feuille ; une vue n'est que sur une feuille, sauf les légendes.</summary>
   public class Viewport : Element
   {
@@ -85,10 +78,8 @@ namespace Autodesk.Revit.DB
     internal Viewport() { categorieId = new ElementId(BuiltInCategory.OST_Viewports); }
 
     public ElementId ViewId { get { return vueId; } }
-    public ElementId SheetId { get { return vueProprietaireId; } }
     public XYZ GetBoxCenter() { return centre; }
     public void SetBoxCenter(XYZ point) { Modifie(); centre = point; }
-    public Outline GetBoxOutline() { var b = Boite(); return new Outline(b.Min, b.Max); }
     public override BoundingBoxXYZ get_BoundingBox(View vue) { return Boite(); }
 
     /// <summary>L'étendue de la vue à l'échelle, centrée sur la fenêtre ; tournée d'un quart de tour si la vue l'est sur la feuille.</summary>

@@ -30,7 +30,6 @@ namespace Autodesk.Revit.DB
     public XYZ CrossProduct(XYZ v) { return new XYZ(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X); }
     public double TripleProduct(XYZ b, XYZ c) { return DotProduct(b.CrossProduct(c)); }
     public double DistanceTo(XYZ p) { return (this - p).GetLength(); }
-    public bool IsAlmostEqualTo(XYZ p) { return DistanceTo(p) < 1e-9; }
     /// <summary>Angle de 0 à 2π, mesuré dans le plan de normale donnée, de ce vecteur vers l'autre.</summary>
     public double AngleOnPlaneTo(XYZ vers, XYZ normale)
     {
@@ -75,7 +74,6 @@ namespace Autodesk.Revit.DB
     {
       return new Transform(OfPoint(droite.Origin), OfVector(droite.BasisX), OfVector(droite.BasisY), OfVector(droite.BasisZ));
     }
-    public static Transform operator *(Transform a, Transform b) { return a.Multiply(b); }
     public Transform Inverse
     {
       get
@@ -110,7 +108,6 @@ namespace Autodesk.Revit.DB
   {
     readonly List<IntersectionResult> resultats = new List<IntersectionResult>();
     internal IntersectionResultArray(IEnumerable<IntersectionResult> r) { resultats.AddRange(r); }
-    public int Size { get { return resultats.Count; } }
     [System.Runtime.CompilerServices.IndexerName("Element")]
     public IntersectionResult this[int i] { get { return resultats[i]; } }
     public IntersectionResult get_Item(int i) { return resultats[i]; }
@@ -146,7 +143,6 @@ namespace Autodesk.Revit.DB
       return new Line(p0, p1, true);
     }
     public static Line CreateUnbound(XYZ origine, XYZ direction) { return new Line(origine, origine + direction.Normalize(), false); }
-    public bool IsBound { get { return borne; } }
     public XYZ Origin { get { return debut; } }
     public XYZ Direction { get { return (fin - debut).Normalize(); } }
     public override XYZ GetEndPoint(int i) { return i == 0 ? debut : fin; }
@@ -196,11 +192,18 @@ namespace Autodesk.Revit.DB
     public CurveLoop() { }
     public static CurveLoop Create(IList<Curve> courbes) { var b = new CurveLoop(); foreach (var c in courbes) b.Append(c); return b; }
     public void Append(Curve c) { courbes.Add(c); }
-    public int NumberOfCurves() { return courbes.Count; }
     public void Transform(Transform t) { for (int i = 0; i < courbes.Count; i++) courbes[i] = courbes[i].CreateTransformed(t); }
     public IEnumerator<Curve> GetEnumerator() { return courbes.GetEnumerator(); }
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
     internal List<XYZ> Sommets() { return courbes.Select(c => c.GetEndPoint(0)).ToList(); }
+    /// <summary>Règle pair-impair : le point (x, y) est-il dans le polygone de ces sommets ?</summary>
+    internal static bool Entoure(List<XYZ> s, double x, double y)
+    {
+      bool dedans = false;
+      for (int i = 0, j = s.Count - 1; i < s.Count; j = i++)
+        if ((s[i].Y > y) != (s[j].Y > y) && x < (s[j].X - s[i].X) * (y - s[i].Y) / (s[j].Y - s[i].Y) + s[i].X) dedans = !dedans;
+      return dedans;
+    }
     /// <summary>Aire signée dans le plan XY (positive quand la boucle tourne dans le sens direct).</summary>
     internal double AireXY()
     {
@@ -243,7 +246,6 @@ namespace Autodesk.Revit.DB
   {
     public bool ComputeReferences { get; set; }
     public ViewDetailLevel DetailLevel { get; set; }
-    public View View { get; set; }
   }
 
   public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
@@ -339,7 +341,6 @@ namespace Autodesk.Revit.DB
   {
     readonly List<EdgeArray> boucles;
     internal EdgeArrayArray(IEnumerable<EdgeArray> boucles) { this.boucles = boucles.ToList(); }
-    public int Size { get { return boucles.Count; } }
     public EdgeArray this[int i] { get { return boucles[i]; } }
     public IEnumerator<EdgeArray> GetEnumerator() { return boucles.GetEnumerator(); }
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
@@ -348,9 +349,7 @@ namespace Autodesk.Revit.DB
   public class FaceArray : IEnumerable<Face>
   {
     readonly List<Face> faces = new List<Face>();
-    public int Size { get { return faces.Count; } }
     public void Append(Face f) { faces.Add(f); }
-    public Face get_Item(int i) { return faces[i]; }
     public IEnumerator<Face> GetEnumerator() { return faces.GetEnumerator(); }
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
   }

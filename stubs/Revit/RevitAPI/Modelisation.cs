@@ -2,7 +2,7 @@
 // toits, escaliers, emplacement du projet).
 // Clés du modèle JSON : RevitLinkType "delimitePieces" ; FootPrintRoof "contour", "hauteur", "epaisseur" ;
 // Stairs "niveau" (bas), "niveauHaut" ; StairsRun "escalier", "chemin": [[x, y, z], ...] (la ligne de foulée, du
-// bas vers le haut), "largeur" ; ProjectLocation "angle" (nord réel, degrés), "est", "nord", "altitude".
+// bas vers le haut), "largeur" ; ProjectLocation "angle" (nord réel, degrés).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,12 +11,12 @@ using Newtonsoft.Json.Linq;
 
 namespace Autodesk.Revit.DB
 {
-  /// <summary>Plafond : contour horizontal posé à sa hauteur au-dessus de son niveau, avec son épaisseur.</summary>
-  public class Ceiling : Element
+  /// <summary>Hôte horizontal (plafond, toit) : contour posé à sa hauteur au-dessus de son niveau, avec son épaisseur.</summary>
+  public abstract class HostObject : Element
   {
     internal List<CurveLoop> contour = new List<CurveLoop>();
-    internal double hauteur, epaisseur = 0.1;
-    internal Ceiling() { categorieId = new ElementId(BuiltInCategory.OST_Ceilings); }
+    internal double hauteur, epaisseur;
+    internal HostObject(BuiltInCategory categorie, double epaisseur) { categorieId = new ElementId(categorie); this.epaisseur = epaisseur; }
     double Bas { get { var n = Document.GetElement(niveauId) as Level; return (n == null ? 0 : n.Elevation) + hauteur; } }
     internal override GeometryElement Geometrie(Options options) { return new GeometryElement(new[] { new Solid(contour, Bas, Bas + epaisseur) }); }
     public override BoundingBoxXYZ get_BoundingBox(View vue)
@@ -24,15 +24,20 @@ namespace Autodesk.Revit.DB
       var b = BoundingBoxXYZ.De(contour.SelectMany(c => c.Sommets()));
       return new BoundingBoxXYZ { Min = new XYZ(b.Min.X, b.Min.Y, Bas), Max = new XYZ(b.Max.X, b.Max.Y, Bas + epaisseur) };
     }
-    internal override IEnumerable<Parameter> ParametresCalcules()
-    {
-      yield return Calcule(BuiltInParameter.INSTANCE_HEAD_HEIGHT_PARAM, "Hauteur par rapport au niveau", StorageType.Double, () => hauteur, v => hauteur = (double)v);
-    }
     internal override void Lit(JObject o)
     {
       contour = Modele.Boucles(o["contour"]);
       hauteur = (double?)o["hauteur"] ?? 0;
       epaisseur = (double?)o["epaisseur"] ?? epaisseur;
+    }
+  }
+
+  public class Ceiling : HostObject
+  {
+    internal Ceiling() : base(BuiltInCategory.OST_Ceilings, 0.1) { }
+    internal override IEnumerable<Parameter> ParametresCalcules()
+    {
+      yield return Calcule(BuiltInParameter.INSTANCE_HEAD_HEIGHT_PARAM, "Hauteur par rapport au niveau", StorageType.Double, () => hauteur, v => hauteur = (double)v);
     }
   }
 
@@ -58,7 +63,6 @@ namespace Autodesk.Revit.DB
     internal bool Delimitant { get { var t = Document.GetElement(typeId) as RevitLinkType; return t != null && t.delimitePieces; } }
     public Document GetLinkDocument() { return lien; }
     public Transform GetTotalTransform() { return transformation; }
-    public Transform GetTransform() { return transformation; }
     internal override void Lit(JObject o)
     {
       var angle = ((double?)o["rotation"] ?? 0) * Math.PI / 180;
@@ -72,52 +76,26 @@ namespace Autodesk.Revit.DB
     }
   }
 
-  public abstract class RoofBase : Element
+  public abstract class RoofBase : HostObject
   {
-    internal RoofBase() { categorieId = new ElementId(BuiltInCategory.OST_Roofs); }
+    internal RoofBase() : base(BuiltInCategory.OST_Roofs, 1) { }
   }
 
-  /// <summary>Toit par tracé : son contour posé à sa hauteur au-dessus de son niveau, avec son épaisseur.</summary>
-  public class FootPrintRoof : RoofBase
-  {
-    internal List<CurveLoop> contour = new List<CurveLoop>();
-    internal double hauteur, epaisseur = 1;
-    double Bas { get { var n = Document.GetElement(niveauId) as Level; return (n == null ? 0 : n.Elevation) + hauteur; } }
-    internal override GeometryElement Geometrie(Options options) { return new GeometryElement(new[] { new Solid(contour, Bas, Bas + epaisseur) }); }
-    public override BoundingBoxXYZ get_BoundingBox(View vue)
-    {
-      var b = BoundingBoxXYZ.De(contour.SelectMany(c => c.Sommets()));
-      return new BoundingBoxXYZ { Min = new XYZ(b.Min.X, b.Min.Y, Bas), Max = new XYZ(b.Max.X, b.Max.Y, Bas + epaisseur) };
-    }
-    internal override void Lit(JObject o)
-    {
-      contour = Modele.Boucles(o["contour"]);
-      hauteur = (double?)o["hauteur"] ?? 0;
-      epaisseur = (double?)o["epaisseur"] ?? epaisseur;
-    }
-  }
+  /// <summary>Toit par tracé.</summary>
+  public class FootPrintRoof : RoofBase { }
 
-  /// <summary>Emplacement du projet : l'angle du nord du projet vers le nord réel, et le décalage de son origine.</summary>
+  /// <summary>Emplacement du projet : l'angle du nord du projet vers le nord réel.</summary>
   public class ProjectLocation : Element
   {
-    internal double angle, est, nord, altitude;
-    public ProjectPosition GetProjectPosition(XYZ point) { return new ProjectPosition(est, nord, altitude, angle); }
+    internal double angle;
+    public ProjectPosition GetProjectPosition(XYZ point) { return new ProjectPosition(angle); }
     public ProjectPosition get_ProjectPosition(XYZ point) { return GetProjectPosition(point); }
-    internal override void Lit(JObject o)
-    {
-      angle = ((double?)o["angle"] ?? 0) * Math.PI / 180;
-      est = (double?)o["est"] ?? 0;
-      nord = (double?)o["nord"] ?? 0;
-      altitude = (double?)o["altitude"] ?? 0;
-    }
+    internal override void Lit(JObject o) { angle = ((double?)o["angle"] ?? 0) * Math.PI / 180; }
   }
 
   public class ProjectPosition
   {
-    internal ProjectPosition(double est, double nord, double altitude, double angle) { EastWest = est; NorthSouth = nord; Elevation = altitude; Angle = angle; }
-    public double EastWest { get; private set; }
-    public double NorthSouth { get; private set; }
-    public double Elevation { get; private set; }
+    internal ProjectPosition(double angle) { Angle = angle; }
     public double Angle { get; private set; }
   }
 

@@ -48,15 +48,6 @@ namespace Autodesk.Revit.DB
     public StorageType StorageType { get { return Definition.Stockage; } }
     public bool IsReadOnly { get { return lire != null && ecrire == null; } }
     public bool UserModifiable { get { return !IsReadOnly; } }
-    public bool HasValue { get { return Valeur != null; } }
-    public ElementId Id
-    {
-      get
-      {
-        var interne = Definition as InternalDefinition;
-        return interne != null && interne.BuiltInParameter != BuiltInParameter.INVALID ? new ElementId(interne.BuiltInParameter) : IdDuNom(Definition.Name);
-      }
-    }
     /// <summary>L'identifiant d'un paramètre non intégré, tiré de son nom (le même partout où il est porté).</summary>
     internal static ElementId IdDuNom(string nom) { return new ElementId(Math.Abs(nom.GetHashCode() % 1000000) + 1000000); }
 
@@ -82,13 +73,24 @@ namespace Autodesk.Revit.DB
     public int AsInteger() { return StorageType == StorageType.Integer && Valeur != null ? Convert.ToInt32(Valeur, CultureInfo.InvariantCulture) : 0; }
     public ElementId AsElementId() { return StorageType == StorageType.ElementId ? (Valeur as ElementId ?? ElementId.InvalidElementId) : ElementId.InvalidElementId; }
 
+    static readonly Dictionary<ParameterType, UnitType> UnitesParType = new Dictionary<ParameterType, UnitType>
+    {
+      { ParameterType.Length, UnitType.UT_Length }, { ParameterType.Area, UnitType.UT_Area }, { ParameterType.Volume, UnitType.UT_Volume }, { ParameterType.Angle, UnitType.UT_Angle },
+    };
+
     /// <summary>La valeur comme l'interface la montre : longueurs en cm, surfaces en m², éléments par leur nom (« Aucun(e) » sans élément).</summary>
     public string AsValueString()
     {
       switch (StorageType)
       {
         case StorageType.Double:
-          return Math.Round(AsDouble(), 2).ToString(CultureInfo.CurrentCulture);
+          // dans l'unité d'affichage du document pour une longueur, une surface, un volume ou un angle
+          UnitType type;
+          DisplayUnitType unite;
+          double valeur = AsDouble();
+          if (UnitesParType.TryGetValue(Definition.ParameterType, out type) && Element.Document != null && Element.Document.unitesAffichage.TryGetValue(type, out unite))
+            valeur = UnitUtils.ConvertFromInternalUnits(valeur, unite);
+          return Math.Round(valeur, 2).ToString(CultureInfo.CurrentCulture);
         case StorageType.Integer:
           if (Definition.ParameterType == ParameterType.YesNo) return AsInteger() != 0 ? "Oui" : "Non";
           return AsInteger().ToString(CultureInfo.CurrentCulture);
@@ -111,7 +113,6 @@ namespace Autodesk.Revit.DB
   {
     readonly List<Parameter> liste = new List<Parameter>();
     public int Size { get { return liste.Count; } }
-    public bool IsEmpty { get { return liste.Count == 0; } }
     public bool Insert(Parameter p) { liste.Add(p); return true; }
     public IEnumerator<Parameter> GetEnumerator() { return liste.GetEnumerator(); }
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }

@@ -64,14 +64,7 @@ namespace Autodesk.Revit.DB
       return new BoundarySegment(segment, ElementId.InvalidElementId, ElementId.InvalidElementId);
     }
     /// <summary>Le point (en plan) est-il dans la pièce ? Règle pair-impair sur toutes les boucles.</summary>
-    internal bool Contient(XYZ p)
-    {
-      bool dedans = false;
-      foreach (var s in contour.Select(b => b.Sommets()))
-        for (int i = 0, j = s.Count - 1; i < s.Count; j = i++)
-          if ((s[i].Y > p.Y) != (s[j].Y > p.Y) && p.X < (s[j].X - s[i].X) * (p.Y - s[i].Y) / (s[j].Y - s[i].Y) + s[i].X) dedans = !dedans;
-      return dedans;
-    }
+    internal bool Contient(XYZ p) { return contour.Aggregate(false, (dedans, b) => dedans ^ CurveLoop.Entoure(b.Sommets(), p.X, p.Y)); }
     public override BoundingBoxXYZ get_BoundingBox(View vue) { return BoundingBoxXYZ.De(contour.SelectMany(b => b.Sommets())); }
     internal override void Lit(JObject o) { contour = Modele.Boucles(o["contour"]); }
   }

@@ -47,11 +47,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     public static void EraseSchemaAndAllEntities(Schema schema, bool seulementDansDocumentsOuverts)
     {
       foreach (var doc in Document.ouverts)
-        foreach (var e in doc.elements.Values.Where(e => e.entites.ContainsKey(schema.GUID)).ToList())
-        {
-          e.Modifie();
+        foreach (var e in doc.elements.Values)
           e.entites.Remove(schema.GUID);
-        }
       enMemoire.Remove(schema);
     }
   }

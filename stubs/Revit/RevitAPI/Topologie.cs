@@ -17,8 +17,6 @@ namespace Autodesk.Revit.DB
   {
     readonly List<Phase> phases;
     internal PhaseArray(IEnumerable<Phase> phases) { this.phases = phases.ToList(); }
-    public int Size { get { return phases.Count; } }
-    public bool IsEmpty { get { return phases.Count == 0; } }
     public Phase get_Item(int i) { return phases[i]; }
     [System.Runtime.CompilerServices.IndexerName("Element")]
     public Phase this[int i] { get { return phases[i]; } }
@@ -42,13 +40,7 @@ namespace Autodesk.Revit.DB
     public double Area { get { return Math.Abs(boucle.AireXY()); } }
 
     /// <summary>Règle pair-impair.</summary>
-    internal bool Contient(double x, double y)
-    {
-      bool dedans = false;
-      for (int i = 0, j = sommets.Count - 1; i < sommets.Count; j = i++)
-        if ((sommets[i].Y > y) != (sommets[j].Y > y) && x < (sommets[j].X - sommets[i].X) * (y - sommets[i].Y) / (sommets[j].Y - sommets[i].Y) + sommets[i].X) dedans = !dedans;
-      return dedans;
-    }
+    internal bool Contient(double x, double y) { return CurveLoop.Entoure(sommets, x, y); }
 
     /// <summary>Un point intérieur : au milieu du premier intervalle intérieur d'une horizontale qui ne passe par aucun sommet.</summary>
     public UV GetPointInside()
@@ -68,7 +60,6 @@ namespace Autodesk.Revit.DB
   {
     readonly List<PlanCircuit> circuits;
     internal PlanCircuitSet(List<PlanCircuit> circuits) { this.circuits = circuits; }
-    public int Size { get { return circuits.Count; } }
     public IEnumerator<PlanCircuit> GetEnumerator() { return circuits.GetEnumerator(); }
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
   }
@@ -198,15 +189,13 @@ namespace Autodesk.Revit.DB
     /// <summary>Dans le polygone, et pas sur son bord.</summary>
     static bool DansStrictement(List<XYZ> poly, XYZ p)
     {
-      bool dedans = false;
       for (int i = 0, j = poly.Count - 1; i < poly.Count; j = i++)
       {
-        XYZ a = poly[j], b = poly[i], ab = b - a;
+        XYZ a = poly[j], ab = poly[i] - a;
         var t = Math.Max(0, Math.Min(1, (p - a).DotProduct(ab) / ab.DotProduct(ab)));
         if ((a + ab * t).DistanceTo(p) < Eps) return false;
-        if ((b.Y > p.Y) != (a.Y > p.Y) && p.X < (a.X - b.X) * (p.Y - b.Y) / (a.Y - b.Y) + b.X) dedans = !dedans;
       }
-      return dedans;
+      return CurveLoop.Entoure(poly, p.X, p.Y);
     }
 
     /// <summary>Ôte les sommets où la face continue tout droit.</summary>

@@ -15,17 +15,12 @@ namespace Autodesk.Revit.DB
     internal readonly Document document;
     Document.Etat etat;
     readonly bool modifie;
-    protected TransactionBase(Document document, string nom, bool modifie) { this.document = document; Nom = nom; this.modifie = modifie; }
-    internal string Nom { get; private set; }
+    protected TransactionBase(Document document, string nom, bool modifie) { this.document = document; this.modifie = modifie; }
     public TransactionStatus Status { get; private set; }
-    public TransactionStatus GetStatus() { return Status; }
-    public bool HasStarted() { return Status == TransactionStatus.Started; }
-    public bool HasEnded() { return Status == TransactionStatus.Committed || Status == TransactionStatus.RolledBack; }
 
-    protected TransactionStatus Debut(string nom)
+    protected TransactionStatus Debut()
     {
       if (Status == TransactionStatus.Started) throw new InvalidOperationException("La transaction est déjà commencée.");
-      if (nom != null) Nom = nom;
       etat = document.Capture();
       if (modifie) document.transactionsOuvertes++;
       return Status = TransactionStatus.Started;
@@ -46,8 +41,8 @@ namespace Autodesk.Revit.DB
     FailureHandlingOptions options = new FailureHandlingOptions();
     public Transaction(Document document) : base(document, null, true) { }
     public Transaction(Document document, string nom) : base(document, nom, true) { }
-    public TransactionStatus Start() { document.avertissements.Clear(); return Debut(null); }
-    public TransactionStatus Start(string nom) { document.avertissements.Clear(); return Debut(nom); }
+    public TransactionStatus Start() { document.avertissements.Clear(); return Debut(); }
+    public TransactionStatus Start(string nom) { document.avertissements.Clear(); return Debut(); }
     /// <summary>Valide, après avoir passé les avertissements au préprocesseur ; il peut aussi demander l'annulation.</summary>
     public TransactionStatus Commit()
     {
@@ -63,7 +58,6 @@ namespace Autodesk.Revit.DB
       return Fin(true);
     }
     public TransactionStatus RollBack() { document.avertissements.Clear(); return Fin(false); }
-    public string GetName() { return Nom; }
     public FailureHandlingOptions GetFailureHandlingOptions() { return options; }
     public void SetFailureHandlingOptions(FailureHandlingOptions o) { options = o; }
   }
@@ -71,20 +65,18 @@ namespace Autodesk.Revit.DB
   public class SubTransaction : TransactionBase
   {
     public SubTransaction(Document document) : base(document, null, true) { }
-    public TransactionStatus Start() { return Debut(null); }
+    public TransactionStatus Start() { return Debut(); }
     public TransactionStatus Commit() { return Fin(true); }
-    public TransactionStatus RollBack() { return Fin(false); }
   }
 
   public class TransactionGroup : TransactionBase
   {
     public TransactionGroup(Document document) : base(document, null, false) { }
     public TransactionGroup(Document document, string nom) : base(document, nom, false) { }
-    public TransactionStatus Start() { return Debut(null); }
-    public TransactionStatus Start(string nom) { return Debut(nom); }
+    public TransactionStatus Start() { return Debut(); }
+    public TransactionStatus Start(string nom) { return Debut(); }
     public TransactionStatus Commit() { return Fin(true); }
     public TransactionStatus Assimilate() { return Fin(true); }
-    public TransactionStatus RollBack() { return Fin(false); }
   }
 
   public class FailureHandlingOptions

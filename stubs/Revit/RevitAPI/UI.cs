@@ -10,9 +10,9 @@ namespace Autodesk.Revit.Attributes
   public enum TransactionMode { Automatic, Manual, ReadOnly }
   public enum RegenerationOption { Automatic, Manual }
   [AttributeUsage(AttributeTargets.Class)]
-  public class TransactionAttribute : Attribute { public TransactionAttribute(TransactionMode mode) { Mode = mode; } public TransactionMode Mode { get; private set; } }
+  public class TransactionAttribute : Attribute { public TransactionAttribute(TransactionMode mode) { } }
   [AttributeUsage(AttributeTargets.Class)]
-  public class RegenerationAttribute : Attribute { public RegenerationAttribute(RegenerationOption option) { Option = option; } public RegenerationOption Option { get; private set; } }
+  public class RegenerationAttribute : Attribute { public RegenerationAttribute(RegenerationOption option) { } }
 }
 
 namespace Autodesk.Revit.UI
@@ -24,8 +24,7 @@ namespace Autodesk.Revit.UI
 
   public class UIControlledApplication
   {
-    internal UIControlledApplication(ApplicationServices.Application application) { ControlledApplication = application; }
-    public ApplicationServices.Application ControlledApplication { get; private set; }
+    internal UIControlledApplication(ApplicationServices.Application application) { }
   }
 
   public class ExternalCommandData
@@ -68,14 +67,9 @@ namespace Autodesk.Revit.UI
     public string MainContent { get; set; }
     public string ExpandedContent { get; set; }
     public TaskDialogCommonButtons CommonButtons { get; set; }
-    public TaskDialogResult DefaultButton { get; set; }
 
     public TaskDialogResult Show() { return Affichage(this); }
     public static TaskDialogResult Show(string titre, string instruction) { return new TaskDialog(titre) { MainInstruction = instruction }.Show(); }
-    public static TaskDialogResult Show(string titre, string instruction, TaskDialogCommonButtons boutons)
-    {
-      return new TaskDialog(titre) { MainInstruction = instruction, CommonButtons = boutons }.Show();
-    }
 
     internal string Texte { get { return string.Join("\n\n", new[] { MainInstruction, MainContent, ExpandedContent }.Where(s => !string.IsNullOrEmpty(s))); } }
 

@@ -223,7 +223,7 @@ namespace Autodesk.Revit.DB
   internal class Observateur : Element
   {
     internal ElementId vueId;
-    View Vue { get { return (View)Document.GetElement(vueId); } }
+    protected View Vue { get { return (View)Document.GetElement(vueId); } }
     public override string Name { get { return Vue.Name; } set { Vue.Name = value; } }
     internal override bool DependDe(ElementId id) { return base.DependDe(id) || vueId == id; }
     public override Location Location { get { return new Placement(this); } }
@@ -241,24 +241,11 @@ namespace Autodesk.Revit.DB
   /// La zone de cadrage d'une vue en plan, élément à part qui porte le nom et le type de sa vue (c'est ainsi
   /// que le code la retrouve) ; la tourner tourne le cadrage, donc les axes de la vue.
   /// </summary>
-  internal class ZoneCadrage : Element
+  internal class ZoneCadrage : Observateur
   {
-    internal ElementId vueId;
     internal ZoneCadrage() { categorieId = new ElementId(BuiltInCategory.OST_CropBoundary); }
-    View Vue { get { return (View)Document.GetElement(vueId); } }
-    public override string Name { get { return Vue.Name; } set { Vue.Name = value; } }
     public override ElementId GetTypeId() { return Vue.GetTypeId(); }
-    internal override bool DependDe(ElementId id) { return base.DependDe(id) || vueId == id; }
-    public override Location Location { get { return new Placement(this); } }
     internal override string Decrit() { return "ZoneCadrage " + Id + " de la vue " + vueId; }
-
-    class Placement : Location
-    {
-      readonly ZoneCadrage z;
-      internal Placement(ZoneCadrage z) { this.z = z; }
-      public override bool Move(XYZ translation) { z.Vue.TransformeCadrage(Transform.CreateTranslation(translation)); return true; }
-      public override bool Rotate(Line axe, double angle) { z.Vue.TransformeCadrage(Transform.CreateRotationAtPoint(axe.Direction, angle, axe.Origin)); return true; }
-    }
   }
 
   public enum ImageFileType { BMP, JPEGLossless, JPEGMedium, PNG }
@@ -326,7 +313,6 @@ namespace Autodesk.Revit.DB
   {
     readonly View vue;
     internal ViewCropRegionShapeManager(View vue) { this.vue = vue; }
-    public bool ShapeSet { get { return vue.formeCadrage != null; } }
     public bool CanHaveShape
     {
       get
