@@ -59,6 +59,8 @@ public class ProductionPlansTests : EssaiPlansDeVente, IDisposable
     // du type d'étiquette le plus employé dans le plan du gabarit
     Assert.All(plans, v => Assert.All(new FilteredElementCollector(doc, v.Id).OfClass(typeof(RoomTag)).Cast<RoomTag>(), t => Assert.Equal("Nom et numéro", t.RoomTagType.Name)));
     Assert.All(plans, v => Assert.Equal(6, new FilteredElementCollector(doc, v.Id).OfClass(typeof(Dimension)).Count()));
+    // le nettoyage des cotes laisse les styles de ligne du projet
+    Assert.Equal(new[] { "Lignes fines", "Lignes larges" }, new FilteredElementCollector(doc).OfClass(typeof(GraphicsStyle)).Select(g => g.Name).OrderBy(n => n));
     // chaque plan a été compté au serveur
     Assert.Equal("Jeton invalide ou expiré, veuillez vous reconnecter.", RalneFen_Environnement.GLOBALDATA.SI.Response);
   }

@@ -126,7 +126,7 @@ namespace Autodesk.Revit.DB
       if (caches.Contains(e.Id)) return false;
       if (e.vueProprietaireId == Id) return true;
       if (!MontreLeModele) return false;
-      if (e.vueProprietaireId != ElementId.InvalidElementId || e is ElementType || e.Category == null || e.Category.CategoryType != CategoryType.Model) return false;
+      if (e.vueProprietaireId != ElementId.InvalidElementId || e is ElementType || e is GraphicsStyle || e.Category == null || e.Category.CategoryType != CategoryType.Model) return false;
       if (niveauId != ElementId.InvalidElementId && e.niveauId != ElementId.InvalidElementId && e.niveauId != niveauId) return false;
       if (!cadrageActif) return true;
       var boite = e.get_BoundingBox(null);
