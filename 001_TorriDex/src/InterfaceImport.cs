@@ -31,6 +31,7 @@ namespace TorriDex
                 tb_colonnes.Add(colonne);
                 cb_parametres.Add(parametre);
                 flp_donnees.Controls.AddRange(new Control[] { colonne, parametre });
+                flp_donnees.SetFlowBreak(parametre, true);
             }
             foreach (Element e in new FilteredElementCollector(MesDonnees.docHote).OfClass(typeof(ViewPlan)))
             {
