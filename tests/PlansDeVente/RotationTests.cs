@@ -110,6 +110,16 @@ public class RotationTests : EssaiPlansDeVente
     Assert.True(Tourne(feuille, false));
     Assert.All(plans, v => Assert.Equal(0, Degres(v.RightDirection)));
     Assert.Equal(70, Degres(rose().GetTransform().BasisY));
+
+    // des plans tournés d'un quart de tour sur la feuille (orientation 2) y ajoutent un quart de tour au nord : 340° + 90°
+    using (var t = new Transaction(doc, "orientation"))
+    {
+      t.Start();
+      foreach (var id in feuille.GetAllViewports()) doc.GetElement(id).get_Parameter(BuiltInParameter.VIEWPORT_ATTR_ORIENTATION_ON_SHEET).Set(2);
+      t.Commit();
+    }
+    Assert.True(Tourne(feuille, true));
+    Assert.Equal(70, Degres(rose().GetTransform().BasisY));
   }
 
   [Fact]

@@ -38,6 +38,7 @@ namespace PDV
             // Static state is cleared before Init so that values from an earlier run cannot leak
             // into this one.
             UTILS.INIT_Master.flushStatic();
+            UTILS.GLOBAL.chargeLangue(doc);
             if (!UTILS.INIT_Master.Init(doc, uidoc, uiapp))
             {
                 return Result.Failed;

@@ -27,6 +27,7 @@ namespace PDV
             }
 
             INIT_Master.flushStatic();
+            GLOBAL.chargeLangue(doc);
             if (INIT_Master.Init(doc, uidoc, uiApp) == false) { return Result.Failed; }
             // The rotator relies on the presentation data being loaded here.
             RecuperateurPresentation.init(uiApp, uidoc, doc);

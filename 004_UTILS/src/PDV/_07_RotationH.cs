@@ -33,6 +33,7 @@ namespace PDV
             // Static data is flushed before Init, so this run starts only from what Init builds
             // for the current document.
             INIT_Master.flushStatic();
+            GLOBAL.chargeLangue(doc);
             bool ResultInit = INIT_Master.Init(doc, uidoc, app);
             if (!ResultInit) return Autodesk.Revit.UI.Result.Failed;
 

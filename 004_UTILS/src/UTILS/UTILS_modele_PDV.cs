@@ -135,7 +135,7 @@ namespace UTILS
             double rotationOnSheet = 0.0;
 
             // Values 1 and 2 add -90° and +90°; 0 and any other value add nothing.
-            switch (viewtoAnalyse.get_Parameter(BuiltInParameter.VIEWPORT_ATTACHED_DETAIL_NUMBER).AsInteger())
+            switch (viewtoAnalyse.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_ORIENTATION_ON_SHEET).AsInteger())
             {
                 case 0:
                     rotationOnSheet = 0.0;

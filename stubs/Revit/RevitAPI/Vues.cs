@@ -168,7 +168,6 @@ namespace Autodesk.Revit.DB
       yield return Calcule(BuiltInParameter.VIEW_REFERENCE_CALLOUT, "Vue de référence", StorageType.ElementId, () => ElementId.InvalidElementId);
       yield return Calcule(BuiltInParameter.VIEWPORT_ATTR_ORIENTATION_ON_SHEET, "Rotation sur la feuille", StorageType.Integer, () => Fenetre == null ? 0 : Fenetre.orientation);
       yield return Calcule(BuiltInParameter.VIEWPORT_DETAIL_NUMBER, "Numéro de détail", StorageType.String, () => Fenetre == null ? "" : Fenetre.numeroDetail);
-      yield return Calcule(BuiltInParameter.VIEWPORT_ATTACHED_DETAIL_NUMBER, "Numéro de détail attaché", StorageType.String, () => "");
     }
 
     internal override void Lit(JObject o)
