@@ -40,46 +40,51 @@ namespace TorriDex
                 return Result.Failed;
             }
 
-            #region Initialisation
-            //Initialisation 
-            Initialisation l = new Initialisation();
-            l.InitialisationRevit(commandData);
-            //Recherche du type de l'étiquette des pièces (les portes sont étiquetées selon le numéro de la pièce hôte)
-            l.ChargementEtiquettePiece("EA_EtiquettePiece");
-            // Paramétrages des dictionnaires pour les colonnes variables et de l'indice du type pour le ChoixMenu
-            MesDonnees.pathFichierExcel = MesDonnees.pathRessources + "CALLANIA_TableauPorteModele.xlsx";
-            MesDonnees.dicoColonnesParametre.Add(0, "B");//CategorieMorphologique
-            MesDonnees.dicoColonnesParametre.Add(1, "C");//PresenceDUnBlocPorte
-            MesDonnees.dicoColonnesParametre.Add(2, "D");//DisponibiliteHandicap
-            MesDonnees.dicoColonnesParametre.Add(3, "J");//QuantiteGlobale
-            MesDonnees.dicoColonnesParametre.Add(4, "K");//QuantiteBloc
-            MesDonnees.dicoColonnesParametre.Add(5, "L");//QuantiteArmoire
-            MesDonnees.dicoColonnesParametre.Add(6, "M");//TypePorteBloc
-            MesDonnees.dicoColonnesParametre.Add(7, "N");//TypeCaillebotis
-            MesDonnees.dicoColonnesParametre.Add(8, "O");//ClassementAuFeu
-            MesDonnees.dicoColonnesParametre.Add(9, "P");//Largeur
-            MesDonnees.dicoColonnesParametre.Add(10, "Q");//Hauteur
-                                                          // Autant de compteur que de colonnes
-            for (int i = 0; i < MesDonnees.nbParamPersonnalises; i++)
+            try
             {
-                // One type counter per custom parameter, starting at 0.
-                MesDonnees.dicoNumeroType.Add(i, 0);
+                #region Initialisation
+                //Initialisation 
+                Initialisation l = new Initialisation();
+                l.InitialisationRevit(commandData);
+                //Recherche du type de l'étiquette des pièces (les portes sont étiquetées selon le numéro de la pièce hôte)
+                l.ChargementEtiquettePiece("EA_EtiquettePiece");
+                // Paramétrages des dictionnaires pour les colonnes variables et de l'indice du type pour le ChoixMenu
+                MesDonnees.pathFichierExcel = MesDonnees.pathRessources + "CALLANIA_TableauPorteModele.xlsx";
+                MesDonnees.dicoColonnesParametre.Add(0, "B");//CategorieMorphologique
+                MesDonnees.dicoColonnesParametre.Add(1, "C");//PresenceDUnBlocPorte
+                MesDonnees.dicoColonnesParametre.Add(2, "D");//DisponibiliteHandicap
+                MesDonnees.dicoColonnesParametre.Add(3, "J");//QuantiteGlobale
+                MesDonnees.dicoColonnesParametre.Add(4, "K");//QuantiteBloc
+                MesDonnees.dicoColonnesParametre.Add(5, "L");//QuantiteArmoire
+                MesDonnees.dicoColonnesParametre.Add(6, "M");//TypePorteBloc
+                MesDonnees.dicoColonnesParametre.Add(7, "N");//TypeCaillebotis
+                MesDonnees.dicoColonnesParametre.Add(8, "O");//ClassementAuFeu
+                MesDonnees.dicoColonnesParametre.Add(9, "P");//Largeur
+                MesDonnees.dicoColonnesParametre.Add(10, "Q");//Hauteur
+                                                              // Autant de compteur que de colonnes
+                for (int i = 0; i < MesDonnees.nbParamPersonnalises; i++)
+                {
+                    // One type counter per custom parameter, starting at 0.
+                    MesDonnees.dicoNumeroType.Add(i, 0);
+                }
+                // Autant de compteur que de colonnes
+                for (int i = 0; i < MesDonnees.nbParamPersonnalises; i++)
+                {
+                    // One parameter name slot per custom parameter, starting empty.
+                    MesDonnees.dicoNumeroParametre.Add(i, "");
+                }
+                // Lancement interface 
+                MesDonnees.interf = new InterfaceExport();
+                // ShowDialog is modal, so the static data is flushed only after the dialog closes;
+                // the flush runs even when something above throws, so the next run starts empty.
+                MesDonnees.interf.ShowDialog();
             }
-            // Autant de compteur que de colonnes
-            for (int i = 0; i < MesDonnees.nbParamPersonnalises; i++)
+            finally
             {
-                // One parameter name slot per custom parameter, starting empty.
-                MesDonnees.dicoNumeroParametre.Add(i, "");
+                // Lancement de la commande et remise à "0" des data statiques  
+                MesDonnees.flushStatic();
             }
-            // Lancement interface 
-            MesDonnees.interf = new InterfaceExport();
-            // ShowDialog is modal, so the static data is flushed only after the dialog closes. If
-            // anything before the flush throws, the dictionaries stay filled and the Add calls
-            // fail on the next run.
-            MesDonnees.interf.ShowDialog();
-            // Lancement de la commande et remise à "0" des data statiques  
             #endregion
-            MesDonnees.flushStatic();
             return  Result.Succeeded;
         }
         #endregion

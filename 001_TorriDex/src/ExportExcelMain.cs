@@ -524,10 +524,9 @@ namespace TorriDex
                                 // stopped.
                                 if (macLyer.Width > maLayer.Width) maLayer = macLyer;
                             }
-                            // The fallback tests the material of layer theIndex, which always
-                            // stays 0, but takes its name from the widest layer. A first layer
+                            // The fallback takes its name from the widest layer; a widest layer
                             // with no material (id -1) leaves the finish empty.
-                            if (!findBet && compStr.GetLayers()[theIndex].MaterialId.IntegerValue != -1)
+                            if (!findBet && maLayer.MaterialId.IntegerValue != -1)
                             {
                                 finition = MesDonnees.docEnCours.GetElement(maLayer.MaterialId).Name;
                             }

@@ -284,10 +284,9 @@ namespace TorriDex
                                             // tag type when one was chosen.
                                             tag1.ChangeTypeId(MesDonnees.etiquettePorte.Id);
                                         }
-                                        
+                                        infosDebug += " - annotation posée !";
                                     }
-                                    catch { }
-                                    infosDebug += " - annotation posée !";
+                                    catch (Exception ex) { infosDebug += " - annotation NON posée : " + ex.Message; }
 
                                 }
                             }

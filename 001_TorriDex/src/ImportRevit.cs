@@ -35,19 +35,25 @@ namespace TorriDex
                 }
                 else
                 {
-                    //Initialisation
-                    Initialisation initial = new Initialisation();
-                    // The project is prepared before the door tag family is loaded.
-                    initial.InitialisationRevit(commandData);
-                    initial.ChargementEtiquettePorte("QuavoTix");
-                    //Lancement de l'interface d'import
-                    InterfaceImport setting = new InterfaceImport();
-                    // ShowDialog blocks until the import window closes, so the static data is
-                    // flushed only after the user is done with it.
-                    setting.ShowDialog();
-                    // Static data outlives the command, so it is cleared here before the next run.
-                    // It is skipped if anything above throws.
-                    MesDonnees.flushStatic();
+                    try
+                    {
+                        //Initialisation
+                        Initialisation initial = new Initialisation();
+                        // The project is prepared before the door tag family is loaded.
+                        initial.InitialisationRevit(commandData);
+                        initial.ChargementEtiquettePorte("QuavoTix");
+                        //Lancement de l'interface d'import
+                        InterfaceImport setting = new InterfaceImport();
+                        // ShowDialog blocks until the import window closes, so the static data is
+                        // flushed only after the user is done with it.
+                        setting.ShowDialog();
+                    }
+                    finally
+                    {
+                        // Static data outlives the command, so it is cleared here before the next
+                        // run, even when something above throws.
+                        MesDonnees.flushStatic();
+                    }
                     return Result.Succeeded;
                 }
             }

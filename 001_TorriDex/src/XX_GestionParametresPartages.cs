@@ -112,6 +112,7 @@ namespace TorriDex
             {
                 //si il ne comporte qu'un paramètre partagé au nom, on le récupère donc.
                 defParam = spesModif.First().GetDefinition();
+                aRecupererDansGroupe = spesModif.Count() == 1;
                 if (spesModif.Count() > 1)
                 {
                     //il y a plusieurs éléments donc soit double créé, soit modif de valeur
@@ -158,10 +159,11 @@ namespace TorriDex
                     if (definition.Name == nomParametre)
                     {
                         //Suppression des lignes correspondantes dans le fichier de paramètres partagés
+                        // (le nom est un champ entier de la ligne, entre deux tabulations)
                         File.WriteAllLines(
                           _defFile.Filename,
                           File.ReadLines(_defFile.Filename)
-                            .Where(l => !l.Contains(nomParametre))
+                            .Where(l => !l.Contains("\t" + nomParametre + "\t"))
                             .ToList());
                         texteExport += "\r\n\t\t\t Ligne du fichier de paramètres partagés supprimée !";
                     }
@@ -221,10 +223,9 @@ namespace TorriDex
             using (Transaction changeBinding = new Transaction(MesDonnees.docHote, "Modification Binding"))
             {
                 changeBinding.Start();
-                // Insert does not replace a binding that already exists, so
-                // ParameterBindings.Insert returns false and nothing changes when the parameter is
-                // already bound.
-                MesDonnees.docHote.ParameterBindings.Insert(param.Definition, ibff, _paramGroup);
+                // ReInsert replaces the binding that already exists, so the parameter ends bound to
+                // paramCat alone.
+                MesDonnees.docHote.ParameterBindings.ReInsert(param.Definition, ibff, _paramGroup);
                 changeBinding.Commit();
             }
         }

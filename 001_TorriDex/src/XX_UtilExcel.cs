@@ -189,8 +189,8 @@ namespace TorriDex
             Dictionary<string, string> dicoCodeEtInfos = new Dictionary<string, string>();
 
             // Reads _nbLignes rows starting at premiereLigneExcel, so InitialiseCompteurs* must
-            // run first. Rows with an empty key are skipped. A repeated key makes Add throw, which
-            // sends that row into the retry path.
+            // run first. Rows with an empty key are skipped. A repeated key keeps the value of its
+            // last row.
             for (int p = MesDonnees.premiereLigneExcel; p < MesDonnees.premiereLigneExcel + _nbLignes; p++)
             {
                 try
@@ -201,7 +201,7 @@ namespace TorriDex
 
                     _Rng = _Sheet.Range[(colonneALire + p.ToString())];
 
-                    if (cleCourante != null && cleCourante != "") dicoCodeEtInfos.Add(cleCourante, Convert.ToString(_Rng.Value2));
+                    if (cleCourante != null && cleCourante != "") dicoCodeEtInfos[cleCourante] = Convert.ToString(_Rng.Value2);
                 }
                 catch
                 {
@@ -218,7 +218,7 @@ namespace TorriDex
 
                         _Rng = _Sheet.Range[(colonneALire + p.ToString())];
 
-                        if (cleCourante != null && cleCourante != "") dicoCodeEtInfos.Add(cleCourante, Convert.ToString(_Rng.Value2));
+                        if (cleCourante != null && cleCourante != "") dicoCodeEtInfos[cleCourante] = Convert.ToString(_Rng.Value2);
                     }
                     catch
                     {
@@ -257,8 +257,8 @@ namespace TorriDex
             {
                 _Rng.Borders.Weight = Excel.XlBorderWeight.xlThin;
                 _Rng.Borders[Excel.XlBordersIndex.xlEdgeTop].Weight = Excel.XlBorderWeight.xlMedium;
-                _Rng.Cells.Style.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
-                _Rng.Cells.Style.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
+                _Rng.Cells.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
+                _Rng.Cells.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
                 ecritGfic += "\r\n\t\t\t Mise en forme réussie";
             }
             catch
@@ -268,8 +268,8 @@ namespace TorriDex
                 {
                     _Rng.Borders.Weight = Excel.XlBorderWeight.xlThin;
                     _Rng.Borders[Excel.XlBordersIndex.xlEdgeTop].Weight = Excel.XlBorderWeight.xlMedium;
-                    _Rng.Cells.Style.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
-                    _Rng.Cells.Style.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
+                    _Rng.Cells.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
+                    _Rng.Cells.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
                     ecritGfic += "\r\n\t\t\t Mise en forme réussie";
                 }
                 catch
@@ -315,10 +315,9 @@ namespace TorriDex
                     Excel.FormatConditions formatConditions = r.FormatConditions;
 
                     Excel.Range r1 = _Sheet.Range[(MesDonnees.dicoCol[k] + (r.Row + 1).ToString())];
-                    // The target range runs from the row after the first data row down to row
-                    // _nbLignes. This is an absolute row number, not an offset from
-                    // premiereLigneExcel.
-                    Excel.Range r2 = _Sheet.Range[(MesDonnees.dicoCol[k] + _nbLignes.ToString())];
+                    // The target range runs from the row after the first data row down to the
+                    // block's last row, _nbLignes rows below premiereLigneExcel as _endCell.
+                    Excel.Range r2 = _Sheet.Range[(MesDonnees.dicoCol[k] + (_nbLignes + MesDonnees.premiereLigneExcel).ToString())];
                     Excel.Range r3 = _Sheet.Range[r1, r2];
 
                     foreach (Excel.FormatCondition fc in formatConditions)
@@ -441,10 +440,9 @@ namespace TorriDex
                             return true;
                         }
 
-                        // The path saved to is filePathModif, not fileDialog.FileName, so the
-                        // chosen name is not used here. The file is saved in the xlWorkbookNormal
-                        // format with shared access.
-                        _WB.SaveAs(filePathModif, Excel.XlFileFormat.xlWorkbookNormal, _misValue, _misValue, false, _misValue, Excel.XlSaveAsAccessMode.xlShared, Excel.XlSaveConflictResolution.xlLocalSessionChanges, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                        // The file is saved under the name chosen in the dialog, in the
+                        // xlWorkbookNormal format with shared access.
+                        _WB.SaveAs(fileDialog.FileName, Excel.XlFileFormat.xlWorkbookNormal, _misValue, _misValue, false, _misValue, Excel.XlSaveAsAccessMode.xlShared, Excel.XlSaveConflictResolution.xlLocalSessionChanges, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
                         GestionnaireStreamWriter.EcritStreamWriter("\t\t Sauvegarde réalisée avec succès");
 

@@ -115,8 +115,8 @@ namespace TorriDex
                 }
             }
 
-            // si le compteur max est atteint, on sort
-            if (indexRecup == compteurMax - 1) return false;
+            // si le compteur max est atteint sans qu'une courbe soit croisée, on sort
+            if (siCroisement) return false;
 
 
             // on boucle sur la liste des Curves dans le dictionnaire de courbes

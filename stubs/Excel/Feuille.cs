@@ -106,7 +106,25 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         public dynamic Borders => new BorduresPlage(this);
-        public dynamic Style => new StylePlage(this);
+
+        // Les alignements des cellules de la plage (lus sur la première) : XlHAlign et XlVAlign ; null
+        // en lecture pour un alignement qui n'en est pas un (justifié…). Indexés par leur valeur.
+        static readonly XLAlignmentHorizontalValues[] Horizontaux =
+            { XLAlignmentHorizontalValues.General, XLAlignmentHorizontalValues.Left, XLAlignmentHorizontalValues.Center, XLAlignmentHorizontalValues.Right };
+        static readonly XLAlignmentVerticalValues[] Verticaux =
+            { XLAlignmentVerticalValues.Top, XLAlignmentVerticalValues.Center, XLAlignmentVerticalValues.Bottom };
+
+        public object HorizontalAlignment
+        {
+            get { int i = Array.IndexOf(Horizontaux, Coin().Style.Alignment.Horizontal); return i < 0 ? null : (object)(XlHAlign)i; }
+            set { Plage().Style.Alignment.Horizontal = Horizontaux[Convert.ToInt32(value, CultureInfo.InvariantCulture)]; }
+        }
+
+        public object VerticalAlignment
+        {
+            get { int i = Array.IndexOf(Verticaux, Coin().Style.Alignment.Vertical); return i < 0 ? null : (object)(XlVAlign)i; }
+            set { Plage().Style.Alignment.Vertical = Verticaux[Convert.ToInt32(value, CultureInfo.InvariantCulture)]; }
+        }
 
         // Hauteur en points de la première ligne ; l'écriture vaut pour chaque ligne de la plage.
         public dynamic RowHeight
@@ -236,31 +254,6 @@ namespace Microsoft.Office.Interop.Excel
             if (trait == XLBorderStyleValues.Hair) return XlBorderWeight.xlHairline;
             if (trait == XLBorderStyleValues.Thick || trait == XLBorderStyleValues.Double) return XlBorderWeight.xlThick;
             return trait.ToString().StartsWith("Medium") || trait == XLBorderStyleValues.SlantDashDot ? XlBorderWeight.xlMedium : XlBorderWeight.xlThin;
-        }
-    }
-
-    // Les alignements des cellules de la plage (lus sur la première) : XlHAlign et XlVAlign ; null
-    // en lecture pour un alignement qui n'en est pas un (justifié…).
-    public class StylePlage
-    {
-        // Indexés par la valeur de XlHAlign et de XlVAlign.
-        static readonly XLAlignmentHorizontalValues[] Horizontaux =
-            { XLAlignmentHorizontalValues.General, XLAlignmentHorizontalValues.Left, XLAlignmentHorizontalValues.Center, XLAlignmentHorizontalValues.Right };
-        static readonly XLAlignmentVerticalValues[] Verticaux =
-            { XLAlignmentVerticalValues.Top, XLAlignmentVerticalValues.Center, XLAlignmentVerticalValues.Bottom };
-        readonly Range _plage;
-        internal StylePlage(Range plage) { _plage = plage; }
-
-        public object HorizontalAlignment
-        {
-            get { int i = Array.IndexOf(Horizontaux, _plage.Coin().Style.Alignment.Horizontal); return i < 0 ? null : (object)(XlHAlign)i; }
-            set { _plage.Plage().Style.Alignment.Horizontal = Horizontaux[Convert.ToInt32(value, CultureInfo.InvariantCulture)]; }
-        }
-
-        public object VerticalAlignment
-        {
-            get { int i = Array.IndexOf(Verticaux, _plage.Coin().Style.Alignment.Vertical); return i < 0 ? null : (object)(XlVAlign)i; }
-            set { _plage.Plage().Style.Alignment.Vertical = Verticaux[Convert.ToInt32(value, CultureInfo.InvariantCulture)]; }
         }
     }
 }

@@ -46,6 +46,8 @@ public class ExportTests : EssaiTorriDex
       Assert.Equal(new[] { "2", "3", "4" }, hote.Select(l => ws.Column("C").CellsUsed().First(c => c.GetString() == l[2]).Address.RowNumber.ToString()));
       Assert.Equal(lien[2], ws.Cell("C5").GetString());
       Assert.Equal(ws.Row(2).Height, ws.Row(4).Height);
+      // les mises en forme conditionnelles du sens (colonne O) gagnent chaque ligne de porte, pas l'en-tête
+      Assert.Equal(new[] { 0, 2, 2, 2, 2 }, Enumerable.Range(1, 5).Select(l => ws.ConditionalFormats.Count(cf => cf.Ranges.Any(r => r.RangeAddress.Contains(ws.Cell("O" + l).Address)))));
     }
     // les vues dupliquées, la coupe et les étiquettes de pièce posées pour les images sont supprimées
     Assert.DoesNotContain(new FilteredElementCollector(doc).OfClass(typeof(View)).Cast<View>(), v => v.Name.StartsWith("VueReperage") || v is ViewSection);
@@ -82,6 +84,28 @@ public class ExportTests : EssaiTorriDex
 
     Assert.Equal(new[] { "CALLANIA : Impossible de lire votre fichier Excel : nous ne trouvons pas de colonne référençant l'adresse du fichier utilisé et l'Id Revit de la porte utilisée. Veuillez vérifier votre fichier excel." }, Revit.Messages);
     Assert.Equal(avant, File.ReadAllBytes(tableau));
+  }
+
+  [Fact]
+  public void Le_tableau_cree_va_au_nom_choisi_et_sa_finition_suit_la_couche_la_plus_epaisse()
+  {
+    Modele("Portes.rvt");
+    var modele = Path.Combine(dossier, "portes.json");
+    File.WriteAllText(modele, File.ReadAllText(modele).Replace("\"materiau\": 12,", "\"materiau\": -1,"));
+    var choisi = Path.Combine(dossier, "choisi.xlsx");
+    ExportDerriereLeControle(Revit.Ouvre(modele), f =>
+    {
+      var d = f as InterfaceExport;
+      if (d == null) { Fenetres.ChoisitFichier(f, choisi); return; }
+      d.cb_imagesPlan.Checked = false;
+      d.cb_elevations.Checked = false;
+      d.tb_fichierNouveau.Text = Path.Combine(dossier, "propose.xlsx");
+      Fenetres.Clique(d, "bt_creer");
+    });
+
+    Assert.False(File.Exists(Path.Combine(dossier, "propose.xlsx")));
+    // la cloison n'a ni béton ni matériau à sa couche la plus épaisse
+    Assert.Equal(new[] { "", "Béton armé", "" }, Lignes(choisi).Where(l => l[1] == "Portes.rvt").Select(l => l[9]));
   }
 
   [Fact]

@@ -98,6 +98,28 @@ public class ImportTests : EssaiTorriDex
   }
 
   [Fact]
+  public void Une_porte_en_double_dans_le_tableau_n_empeche_pas_l_import()
+  {
+    var doc = ModeleDansLeDossier();
+    var tableau = TableauRempli(doc, new Dictionary<string, Dictionary<int, string>> { { "E", new Dictionary<int, string> { { 70, "A" }, { 71, "B" }, { 72, "C" } } } });
+    using (var wb = new XLWorkbook(tableau))
+    {
+      var ws = wb.Worksheet(1);
+      ws.Range("A2:Q2").CopyTo(ws.Cell("A" + (ws.LastRowUsed().RowNumber() + 1)));
+      wb.Save();
+    }
+
+    ImportDerriereLeControle(doc, d =>
+    {
+      d.tb_fichier.Text = tableau;
+      Associe(d, 0, "E", "Repère");
+      Fenetres.Clique(d, "bt_importer");
+    });
+
+    Assert.Equal(new[] { "A", "B", "C" }, new[] { 70, 71, 72 }.Select(p => P(doc, p, "Repère").AsString()));
+  }
+
+  [Fact]
   public void Une_porte_sans_le_parametre_annule_toute_la_colonne()
   {
     var doc = ModeleDansLeDossier();
@@ -176,6 +198,36 @@ public class ImportTests : EssaiTorriDex
     Assert.Equal(201, spe[0].Id.IntegerValue);
     Assert.DoesNotContain(File.ReadAllLines(doc.Application.SharedParametersFilename), l => l.Contains("EA_ReperageUtilisateurPorte"));
     Assert.Equal("A", P(doc, 70, "EA_ReperageUtilisateurPorte").AsString());
+  }
+
+  [Fact]
+  public void Le_seul_parametre_partage_du_modele_a_ce_nom_est_repris_et_le_fichier_garde_les_noms_voisins()
+  {
+    var autre = Guid.NewGuid().ToString();
+    var doc = ModeleDansLeDossier(m => ((JArray)m["elements"]).Add(JObject.FromObject(new { id = 200, classe = "SharedParameterElement", nom = "EA_ReperageUtilisateurPorte", guid = autre, categories = new[] { "OST_Doors" } })));
+    var voisin = "PARAM\t" + Guid.NewGuid() + "\tEA_ReperageUtilisateurPorte_Ancien\tText\t1";
+    doc.Application.SharedParametersFilename = Path.Combine(dossier, "partages.txt");
+    File.WriteAllLines(doc.Application.SharedParametersFilename, new[] { "GROUPE\t1\tPortes", "PARAM\t" + autre + "\tEA_ReperageUtilisateurPorte\tText\t1", voisin });
+    var tableau = TableauRempli(doc, new Dictionary<string, Dictionary<int, string>> { { "E", new Dictionary<int, string> { { 70, "A" }, { 71, "B" }, { 72, "C" } } } });
+    Action<InterfaceImport> reperage = d =>
+    {
+      d.tb_fichier.Text = tableau;
+      d.rb_reperage.Checked = true;
+      d.tb_colonneRepere.Text = "E";
+      Fenetres.Clique(d, "bt_importer");
+    };
+
+    ImportDerriereLeControle(doc, reperage);
+    var spe = new FilteredElementCollector(doc).OfClass(typeof(SharedParameterElement)).Cast<SharedParameterElement>().ToList();
+    Assert.Equal(new[] { autre }, spe.Select(s => s.GuidValue.ToString()));
+    Assert.Equal("A", P(doc, 70, "EA_ReperageUtilisateurPorte").AsString());
+
+    // sans paramètre interne, seule la définition de ce nom quitte le fichier
+    using (var t = new Transaction(doc, "essai")) { t.Start(); doc.Delete(spe[0].Id); t.Commit(); }
+    ImportDerriereLeControle(doc, reperage);
+    var lignes = File.ReadAllLines(doc.Application.SharedParametersFilename);
+    Assert.Contains(voisin, lignes);
+    Assert.Single(lignes, l => l.Contains("\tEA_ReperageUtilisateurPorte\t") && l.Contains(guidReperage));
   }
 
   [Fact]

@@ -143,6 +143,15 @@ namespace Autodesk.Revit.DB
       spe.categoriesLiees.AddRange(liaison.Categories.Select(c => c.Id));
       return true;
     }
+    /// <summary>Remplace les catégories d'une définition déjà liée ; la lie sinon.</summary>
+    public bool ReInsert(Definition definition, Binding liaison, BuiltInParameterGroup groupe)
+    {
+      var spe = doc.elements.Values.OfType<SharedParameterElement>().FirstOrDefault(s => s.definition == definition);
+      if (spe == null) return Insert(definition, liaison, groupe);
+      doc.VerifieModifiable();
+      spe.categoriesLiees = liaison.Categories.Select(c => c.Id).ToList();
+      return true;
+    }
   }
 
   public enum TagMode { TM_ADDBY_CATEGORY, TM_ADDBY_MULTICATEGORY, TM_ADDBY_MATERIAL }
