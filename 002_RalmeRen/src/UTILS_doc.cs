@@ -203,7 +203,7 @@ namespace RalmeRen
             {
                 foreach (FilledRegion fr in frList)
                 {
-                    if(!vuesTraitees.Contains(fr.OwnerViewId) && (doc.GetElement(fr.OwnerViewId) as ViewPlan).ViewType == ViewType.FloorPlan)
+                    if(!vuesTraitees.Contains(fr.OwnerViewId) && (doc.GetElement(fr.OwnerViewId) as ViewPlan)?.ViewType == ViewType.FloorPlan)
                     {
                         vuesTraitees.Add(fr.OwnerViewId);
                         vuesATraiter.Add(doc.GetElement(fr.OwnerViewId) as ViewPlan);

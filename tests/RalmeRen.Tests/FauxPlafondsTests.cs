@@ -103,9 +103,20 @@ public class FauxPlafondsTests
   public void La_mise_a_jour_redessine_les_plans_qui_portent_des_regions_marquees()
   {
     var doc = Revit.Ouvre("exemple.json");
+    // une copie de la région marquée posée sur une feuille, vue qui n'est pas un plan : elle reste telle quelle
+    FilledRegion copie;
+    using (var t = new Transaction(doc, "copie sur une feuille"))
+    {
+      t.Start();
+      var marquee = (FilledRegion)doc.GetElement(new ElementId(70));
+      copie = FilledRegion.Create(doc, marquee.GetTypeId(), ViewSheet.Create(doc, ElementId.InvalidElementId).Id, marquee.GetBoundaries());
+      copie.SetEntity(marquee.GetEntity(Schema.ListSchemas().First(s => s.SchemaName == "RalneFen_FP")));
+      t.Commit();
+    }
     var resultat = Revit.Lance(new ElreRex_FP_update(), doc, Valide("h = "), new List<ElementId>());
 
     Assert.Equal(Result.Succeeded, resultat);
+    Assert.NotNull(doc.GetElement(copie.Id));
     Assert.Empty(Tous<FilledRegion>(doc, new ElementId(40)));
     Assert.Equal(2, Tous<FilledRegion>(doc, new ElementId(41)).Count);
     Assert.Null(doc.GetElement(new ElementId(70)));
