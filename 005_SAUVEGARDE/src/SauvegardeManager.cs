@@ -239,7 +239,7 @@ namespace SAUVEGARDE
 				}
 				catch
 				{
-					this.prefixeFP = addonLoader[projectToUse][3];
+					this.prefixeFP = "hsp: ";
 				}
 
 			}

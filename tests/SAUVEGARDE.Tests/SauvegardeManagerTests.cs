@@ -90,6 +90,13 @@ public class SauvegardeManagerTests
     Assert.Equal("Lignes fines", sm.lineType.Name);
     Assert.Equal("a: ", sm.prefixeFP);
 
+    // une ligne sans préfixe : les styles sont lus, le préfixe reprend sa valeur par défaut
+    File.WriteAllLines(fichier, new[] { string.Join("\\", "Résidence Exemple", Uid(doc, 11), Uid(doc, 21), Uid(doc, 31)) });
+    sm = new SauvegardeManager(doc);
+    Assert.Equal("Lignes larges", sm.lineType.Name);
+    Assert.Equal(31, sm.textStyle.IntegerValue);
+    Assert.Equal("hsp: ", sm.prefixeFP);
+
     File.WriteAllText(fichier, "");
     sm = new SauvegardeManager(doc);
     Assert.Equal("hsp: ", sm.prefixeFP);
