@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -138,7 +139,8 @@ namespace Security
         if (response.Data.IsValid)
         {
           connected = true;
-          parseString(response.Data.Solde.Replace('.', ','), out solde);
+          //le serveur envoie le solde avec un point décimal, remis en virgule et lu à la française quelle que soit la culture du poste
+          double.TryParse(response.Data.Solde.Replace('.', ','), NumberStyles.Float, CultureInfo.GetCultureInfo("fr-FR"), out solde);
           parseString(response.Data.Gratuits, out credits_offerts);
           parseString(response.Data.Preemptes, out montant_preemptes);
           userName = response.Data.UserId;
