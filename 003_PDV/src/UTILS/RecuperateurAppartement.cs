@@ -91,16 +91,17 @@ namespace UTILS
                 }
 
                 // appartementparam carries over from an earlier document when this one has no
-                // element; while none has been found, the document is skipped.
+                // element; while none has been found, the document is skipped. A room that lacks
+                // the parameter belongs to no apartment.
                 if (appartementparam == null)
                     continue;
-                List<SpatialElement> roomListSet = new FilteredElementCollector(docTemp).OfClass(typeof(SpatialElement)).OfCategory(roomCat).Cast<SpatialElement>().Where(e => e.get_Parameter(appartementparam.Definition).AsString() == appt).ToList();
+                List<SpatialElement> roomListSet = new FilteredElementCollector(docTemp).OfClass(typeof(SpatialElement)).OfCategory(roomCat).Cast<SpatialElement>().Where(e => e.get_Parameter(appartementparam.Definition)?.AsString() == appt).ToList();
 
                 if (roomListSet.Count > 0)
                 {
-                    // Each later document with matches replaces the list rather than adding to it,
-                    // so only the last matching document's rooms are kept.
-                    roomList = roomListSet;
+                    // Each document with matches adds its rooms, so an apartment spread over the
+                    // host and its links is counted whole.
+                    roomList.AddRange(roomListSet);
                 }
             }
 

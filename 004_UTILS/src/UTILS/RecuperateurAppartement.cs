@@ -104,17 +104,18 @@ namespace UTILS {
                 if (appartementparam == null)
                     continue;
                 // The parameter Definition is used to match the apartment key in this file, even
-                // when it was found on an element of an earlier file.
+                // when it was found on an element of an earlier file; an element that lacks it
+                // belongs to no apartment.
                 List<SpatialElement> spacesL = new FilteredElementCollector(fichier)
                 .OfClass(typeof(SpatialElement))
                 .OfCategory(roomCat)
                 .Cast<SpatialElement>()
-                .Where(e => e.get_Parameter(appartementparam.Definition).AsString() == appt)
+                .Where(e => e.get_Parameter(appartementparam.Definition)?.AsString() == appt)
                 .ToList<SpatialElement>();
 
-                // The last document that holds matching elements wins. Earlier matches are
-                // replaced, not merged.
-                if (spacesL.Count > 0) { spList = spacesL; }
+                // Every document that holds matching elements adds them, so an apartment spread
+                // over the host and its links is counted whole.
+                if (spacesL.Count > 0) { spList.AddRange(spacesL); }
             }
             if ((spList == null)||(spList.Count <1))
             {
