@@ -49,4 +49,19 @@ public class AppartementsTests : EssaiPlansDeVente
     Assert.True(Feuilles("A01"));
     Assert.NotNull(Feuille("V-A01"));
   }
+
+  [Fact]
+  public void Un_logement_de_l_hote_et_du_lien_reunit_ses_pieces_et_sa_feuille_est_refaite_avec_sa_nomenclature()
+  {
+    // la chambre du lien appartient à A01 : A01 compte deux chambres, au plus bas sur le RDC de l'hôte
+    OuvreAvecLien(pieces => pieces[1]["parametres"]["Logement"] = "A01");
+    Assert.True(Feuilles("A01"));
+
+    var recuperateur = new RecuperateurAppartement(doc);
+    Assert.True(recuperateur.RecupereAppartement("A01", DATA_Interface.roomCat));
+    Assert.Equal(new object[] { 2, 3, "RDC" }, new object[] { recuperateur.nbCh, recuperateur.typologie, recuperateur.levelName });
+    // le lien refait la feuille de A01 faite pour l'hôte, nomenclature comprise
+    var instance = new FilteredElementCollector(doc, Feuille("V-A01").Id).OfClass(typeof(ScheduleSheetInstance)).Cast<ScheduleSheetInstance>().Single();
+    Assert.Equal("PDV_A01", doc.GetElement(instance.ScheduleId).Name);
+  }
 }

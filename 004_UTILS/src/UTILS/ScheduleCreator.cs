@@ -78,7 +78,9 @@ namespace UTILS
                     ElementId eid = sched.ScheduleId;
                     this.documentHote.Delete(sched.Id);
                     // Deleting the schedule view as well means later name checks don't see the old
-                    // name as taken.
+                    // name as taken; it is no longer a copy made by this instance either, so the
+                    // next request for that name makes a new copy.
+                    schedulesCrees.Remove(this.documentHote.GetElement(eid).Name);
                     this.documentHote.Delete(eid); //supprime l'objet schedule
                 }
             }
