@@ -64,4 +64,28 @@ public class AppartementsTests : EssaiPlansDeVente
     var instance = new FilteredElementCollector(doc, Feuille("V-A01").Id).OfClass(typeof(ScheduleSheetInstance)).Cast<ScheduleSheetInstance>().Single();
     Assert.Equal("PDV_A01", doc.GetElement(instance.ScheduleId).Name);
   }
+
+  [Fact]
+  public void Une_feuille_qui_porte_deja_le_titre_du_logement_est_reprise_et_non_doublee()
+  {
+    Ouvre();
+    // une feuille de l'utilisateur porte déjà le titre que prendrait A01
+    ElementId existante;
+    using (var t = new Transaction(doc, "feuille de l'utilisateur"))
+    {
+      t.Start();
+      var feuille = ViewSheet.Create(doc, new ElementId(51));
+      feuille.Name = "Plan de vente A01";
+      existante = feuille.Id;
+      t.Commit();
+    }
+    Demande("bt_plans", f => { }, new[] { "A01" });
+    Assert.True(ProduitPlans());
+    Demande("bt_presentations", f => { f.tb_prefixeFeuille.Text = "V-"; f.tb_prefixeTitre.Text = "Plan de vente "; }, new string[0], new[] { "A01" });
+    Assert.True(ProduitPresentations());
+
+    var titrees = new FilteredElementCollector(doc).OfClass(typeof(ViewSheet)).Cast<ViewSheet>().Where(f => f.Name == "Plan de vente A01").ToList();
+    Assert.Equal(new[] { existante }, titrees.Select(f => f.Id));
+    Assert.Contains("PDV_A01", titrees[0].GetAllPlacedViews().Select(id => doc.GetElement(id).Name));
+  }
 }

@@ -17,10 +17,9 @@ namespace UTILS
         static internal ViewSheet CreateurFeuille(Document documentHote, string numeroFeuille, string nomFeuille, ElementId cartoucheId)
         {
             string stUpdateMessage = "";
-            // A sheet is matched by the raw name passed in, but a new sheet is renamed through
-            // nommeFeuille. With a non-empty prefix or suffix the match can miss, and a second
-            // sheet is created.
-            IEnumerable<Element> viewSheet = new FilteredElementCollector(documentHote).OfClass(typeof(ViewSheet)).Where(x => x.Name == nomFeuille);
+            // A sheet is matched by the name nommeFeuille gives it, prefix and suffix included,
+            // so a sheet already made for the unit is found again.
+            IEnumerable<Element> viewSheet = new FilteredElementCollector(documentHote).OfClass(typeof(ViewSheet)).Where(x => x.Name == nommeFeuille(nomFeuille));
             if (viewSheet.Count() > 0)
             {
                 // feuille déjà existante - sortie

@@ -28,10 +28,10 @@ namespace UTILS
             //check if sheet exists
             IEnumerable<Element> collector = new FilteredElementCollector(documentHote)
                                                 .OfClass(typeof(ViewSheet))
-                                                .Where(x => x.Name == nomFeuille);
+                                                .Where(x => x.Name == nommeFeuille(nomFeuille));
 
-            // Matching is by sheet name, so a sheet already named nomFeuille is returned as is,
-            // without checking its number or title block.
+            // Matching is by the sheet name nommeFeuille builds, so a sheet already named so is
+            // returned as is, without checking its number or title block.
             if (collector.Count() > 0)
             {
                 return collector.First() as ViewSheet;
@@ -45,9 +45,7 @@ namespace UTILS
                     // The new sheet gets an automatic number; it is replaced below only when it
                     // differs, to avoid a needless write.
                     sheetApptCourant = ViewSheet.Create(documentHote, cartoucheId);
-                    // The stored name is built by nommeFeuille, while the existence check above
-                    // compares against the raw nomFeuille, so the check only matches if the prefix
-                    // and suffix are both empty.
+                    // The stored name is built by nommeFeuille, as in the existence check above.
                     sheetApptCourant.Name = nommeFeuille(nomFeuille);
                     if (sheetApptCourant.SheetNumber != numeroFeuille)
                     {
