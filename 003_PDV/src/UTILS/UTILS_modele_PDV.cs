@@ -117,9 +117,12 @@ namespace UTILS
 
 
             double perspectiveAngle = 0.0;
+            // The orientation belongs to the viewport that places the view on a sheet; a view on
+            // no sheet has none.
+            Viewport viewportAnalyse = new FilteredElementCollector(doc).OfClass(typeof(Viewport)).Cast<Viewport>().FirstOrDefault(vp => vp.ViewId == viewtoAnalyse.Id);
 
             // An orientation value other than 0, 1 or 2 leaves perspectiveAngle at 0.
-            switch (viewtoAnalyse.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_ORIENTATION_ON_SHEET).AsInteger())
+            switch (viewportAnalyse == null ? 0 : viewportAnalyse.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_ORIENTATION_ON_SHEET).AsInteger())
             {
                 case 0:
                     perspectiveAngle = 0.0;

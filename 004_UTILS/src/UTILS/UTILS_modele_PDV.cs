@@ -133,9 +133,12 @@ namespace UTILS
             double projectNorthtoTrueNorth = (doc.ActiveProjectLocation.get_ProjectPosition(
                 (doc.GetElement(viewtoAnalyse.Id) as View).UpDirection).Angle) * -1;
             double rotationOnSheet = 0.0;
+            // The orientation is read on the viewport that places the view on a sheet; a view on
+            // no sheet has none.
+            Viewport viewportAnalyse = new FilteredElementCollector(doc).OfClass(typeof(Viewport)).Cast<Viewport>().FirstOrDefault(vp => vp.ViewId == viewtoAnalyse.Id);
 
             // Values 1 and 2 add -90° and +90°; 0 and any other value add nothing.
-            switch (viewtoAnalyse.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_ORIENTATION_ON_SHEET).AsInteger())
+            switch (viewportAnalyse == null ? 0 : viewportAnalyse.get_Parameter(BuiltInParameter.VIEWPORT_ATTR_ORIENTATION_ON_SHEET).AsInteger())
             {
                 case 0:
                     rotationOnSheet = 0.0;
