@@ -58,9 +58,8 @@ namespace UTILS
                 {
                     foreach (var item in paramsList)
                     {
-                        // The null check on the parameter comes after it has been used, so it does
-                        // not protect the earlier calls.
-                        if (e.get_Parameter(item.Definition).ToValueDisplayString() != "" && e.get_Parameter(item.Definition).ToValueDisplayString() != null && e.get_Parameter(item.Definition) != null)
+                        // An element that lacks the candidate does not count for it.
+                        if (e.get_Parameter(item.Definition) != null && e.get_Parameter(item.Definition).ToValueDisplayString() != "" && e.get_Parameter(item.Definition).ToValueDisplayString() != null)
                         {
                             counts[item]++;
                         }
@@ -181,22 +180,20 @@ namespace UTILS
                             result.Add(p);
                         }
 
-                        // Results are checked after each parameter, so at most one match is ever
-                        // gathered before returning. The duplicate branch is reached only if two
-                        // are added in one pass.
-                        if (eliminateDoubles && result.Count > 1)
-                        {
-                            return traiteDoublon(documentLie, catObjet, result);
-                        }
-
-                        if (result.Count > 0)
+                        // Without eliminateDoubles the first match is returned at once; with it,
+                        // every match is gathered for the duplicate resolution below.
+                        if (!eliminateDoubles && result.Count > 0)
                         {
                             return result.First();
                         }
                     }
                 }
             }
-            return null;
+            if (eliminateDoubles && result.Count > 1)
+            {
+                return traiteDoublon(documentLie, catObjet, result);
+            }
+            return result.FirstOrDefault();
         }
 
         /// <summary>

@@ -49,9 +49,10 @@ namespace UTILS
                     foreach (Parameter param in paramsList)
                     {
 
-                        if (spatialElement.get_Parameter(param.Definition).ToValueDisplayString() != "" &&
-                            spatialElement.get_Parameter(param.Definition).ToValueDisplayString() != null &&
-                            spatialElement.get_Parameter(param.Definition) != null)
+                        // An element that lacks the candidate does not count for it.
+                        if (spatialElement.get_Parameter(param.Definition) != null &&
+                            spatialElement.get_Parameter(param.Definition).ToValueDisplayString() != "" &&
+                            spatialElement.get_Parameter(param.Definition).ToValueDisplayString() != null)
                             occurenceParametres[param]++;
 
                     }
@@ -74,8 +75,9 @@ namespace UTILS
         }
         /// <summary>
         /// Returns the first parameter of the category whose name matches nomParam, exactly or as a
-        /// case-insensitive substring. Parameters come from the last element collected, or from a
-        /// temporary element when the source document has no rooms or spaces.
+        /// case-insensitive substring; with eliminateDoubles, the one traiteDoublon picks among
+        /// several matches. Parameters come from the last element collected, or from a temporary
+        /// element when the source document has no rooms or spaces.
         /// </summary>
         internal static Parameter TrouveParametre(Document documentLie, BuiltInCategory catObjet, string nomParam,
             bool matchExact = false, bool eliminateReadOnly = false, bool eliminateDoubles = false)
@@ -166,20 +168,20 @@ namespace UTILS
                         paramsList.Add(param);
                     }
 
-                    // The return comes right after the first match, so paramsList never holds more
-                    // than one entry here and traiteDoublon is not reached from this loop.
-                    if (eliminateDoubles && paramsList.Count > 1)
-                    {
-                        return traiteDoublon(documentLie, catObjet, paramsList);
-                    }
-                    if (paramsList.Count > 0)
+                    // Without eliminateDoubles the return comes right after the first match; with
+                    // it, every match is gathered for traiteDoublon below.
+                    if (!eliminateDoubles && paramsList.Count > 0)
                     {
                         return paramsList.First();
                     }
                 }
 
             }
-            return null;
+            if (eliminateDoubles && paramsList.Count > 1)
+            {
+                return traiteDoublon(documentLie, catObjet, paramsList);
+            }
+            return paramsList.FirstOrDefault();
         }
         /// <summary>
         /// Returns the built-in parameter from the first element of the category, which may be null
