@@ -64,7 +64,12 @@ namespace UTILS
                 defFile = myDefinitionFile;
             }
 
-            // Without a file and without a command context, defFile stays null here.
+            // Without a file and without a command context, defFile stays null: there is no group
+            // to read, and only RecopieParametrePartage, which needs none, can be used.
+            if (defFile == null)
+            {
+                return;
+            }
             DefinitionGroups myGroups = defFile.Groups;
             bool boolGroup = false;
             foreach (DefinitionGroup dG in myGroups)
@@ -105,8 +110,8 @@ namespace UTILS
             {
                 ExternalDefinitionCreationOptions opt = new ExternalDefinitionCreationOptions(nomParametre, paramType);
                 opt.UserModifiable = true;
-                // New definitions are hidden from users but can be modified.
-                opt.Visible = false;
+                // New definitions can be modified, and users see them when userVisible is true.
+                opt.Visible = userVisible;
 
                 definition = myGroup.Definitions.Create(opt);
             }

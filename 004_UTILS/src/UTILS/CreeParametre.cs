@@ -52,7 +52,9 @@ namespace UTILS
                 defFile = myDefinitionFile;
             }
 
-            // je m'assure que j'ai bien un fichier sur lequel je peux travailler
+            // je m'assure que j'ai bien un fichier sur lequel je peux travailler ; sans lui, aucun
+            // groupe n'est lu et seule RecopieParametrePartage, qui n'en a pas besoin, reste utilisable
+            if (defFile == null) return;
             DefinitionGroups dGps = defFile.Groups;
             bool groupExists = false;
             foreach (DefinitionGroup dg in dGps)
@@ -76,8 +78,8 @@ namespace UTILS
 
         /// <summary>
         /// Reuses a definition with the exact same name in the group, otherwise creates a
-        /// modifiable, hidden one. Then binds it as an instance parameter to paramCat under PG_TEXT
-        /// in its own transaction.
+        /// modifiable one, visible when userVisible is true. Then binds it as an instance parameter
+        /// to paramCat under PG_TEXT in its own transaction.
         /// </summary>
         internal Definition CreeParametrePartage(UIApplication app, Document document, string nomParametre, ParameterType paramType, BuiltInCategory paramCat, bool userVisible = true)
         {
@@ -97,7 +99,7 @@ namespace UTILS
             {
                 ExternalDefinitionCreationOptions optExposedRoofMaterialParam = new ExternalDefinitionCreationOptions(nomParametre, paramType);
                 optExposedRoofMaterialParam.UserModifiable = true;
-                optExposedRoofMaterialParam.Visible = false;
+                optExposedRoofMaterialParam.Visible = userVisible;
                 definition = myGroup.Definitions.Create(optExposedRoofMaterialParam);
             }
 
