@@ -26,9 +26,9 @@ namespace UTILS
                 Wall w = e as Wall;
                 if (null != w)
                 {
-                    // Curtain walls are excluded by matching the family name in either language;
-                    // the match is case sensitive.
-                    if (w.WallType.FamilyName.Contains("rideau") || w.WallType.FamilyName.Contains("curtain"))
+                    // Curtain walls are excluded by matching the family name in either language,
+                    // whatever its case.
+                    if (w.WallType.FamilyName.ToUpper().Contains("RIDEAU") || w.WallType.FamilyName.ToUpper().Contains("CURTAIN"))
                     {
                         continue;
                     }

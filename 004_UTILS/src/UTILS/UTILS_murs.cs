@@ -10,8 +10,8 @@ namespace UTILS
     {
 
         /// <summary>
-        /// Returns every wall except those whose family name contains "rideau" or "curtain". The
-        /// match is case-sensitive, so "Curtain" is not excluded.
+        /// Returns every wall except those whose family name contains "rideau" or "curtain", in
+        /// any case, so "Curtain Wall" is excluded too.
         /// </summary>
         internal static List<ElementId> CreationListeMurs(Document documentLie)
         {
@@ -20,7 +20,7 @@ namespace UTILS
             foreach (Element e in wallsFilter)
             {
                 Wall wall = e as Wall;
-                if (wall != null && !wall.WallType.FamilyName.Contains("rideau") && !wall.WallType.FamilyName.Contains("curtain")) mursIds.Add(e.Id);
+                if (wall != null && !wall.WallType.FamilyName.ToUpper().Contains("RIDEAU") && !wall.WallType.FamilyName.ToUpper().Contains("CURTAIN")) mursIds.Add(e.Id);
             }
 
             return mursIds;
@@ -71,14 +71,13 @@ namespace UTILS
 
 
         /// <summary>
-        /// Collects room separation lines only; CurveElementType.AreaSeparation is the room
-        /// bounding line type despite its name.
+        /// Collects room separation lines only.
         /// </summary>
         internal static List<ElementId> CreationListeSeparateursPieces(Document documentLie)
         {
             List<ElementId> separateursIds = new List<ElementId>();
             FilteredElementCollector curvesFilter = new FilteredElementCollector(documentLie).OfClass(typeof(CurveElement));
-            CurveElementFilter pieceSeparatorFilter = new CurveElementFilter(CurveElementType.AreaSeparation);
+            CurveElementFilter pieceSeparatorFilter = new CurveElementFilter(CurveElementType.RoomSeparation);
             List<Element> curves = curvesFilter.WherePasses(pieceSeparatorFilter).ToList<Element>();
             foreach (Element e in curves) separateursIds.Add(e.Id);
 
