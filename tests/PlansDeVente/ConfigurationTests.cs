@@ -8,6 +8,7 @@ using Autodesk.Revit.UI;
 using PDV;
 using UTILS;
 using Xunit;
+using View = Autodesk.Revit.DB.View;
 
 public class ConfigurationTests : EssaiPlansDeVente
 {
@@ -66,6 +67,37 @@ public class ConfigurationTests : EssaiPlansDeVente
     Assert.Equal(new[] { "Logement", "A01,B01", "True", "Plan vente ", "True", "True", "V-", "Dessinateur", "Rose des vents : Nord", "Typologie", "T" }, lu);
     Assert.Equal(DialogResult.Abort, d.DialogResult);
     Assert.Same(DATA_Interface.vsTpl, doc.GetElement(new ElementId(310)));
+  }
+
+  [Fact]
+  public void Une_feuille_sans_configuration_ouverte_apres_le_gabarit_part_des_valeurs_par_defaut()
+  {
+    Ouvre();
+    Assert.True(Init());
+    EnregistreUneConfiguration();
+    Assert.True(Init());
+
+    // la configuration du gabarit se relit avec sa feuille modèle, puis s'enregistre de nouveau
+    var gabarit = (ViewSheet)doc.GetElement(new ElementId(310));
+    Assert.True(DATA_Interface.load(gabarit));
+    Assert.Same(gabarit, DATA_Interface.vsTpl);
+    Assert.True(DATA_Interface.save(gabarit));
+
+    // la feuille A101 n'a pas de configuration : ouverte après le gabarit, elle ne prend pas la sienne
+    var lu = new List<string>();
+    Dialogue(f =>
+    {
+      Choisit(f, "PDV-00");
+      Fenetres.Clique(f, "bt_ouvrir");
+      Choisit(f, "A101");
+      Fenetres.Clique(f, "bt_nouveau");
+      lu.AddRange(new[] { f.tb_prefixePlans.Text, f.tb_prefixeFeuille.Text, f.tb_prefixeTypo.Text });
+      f.Close();
+    });
+    Assert.Equal(new[] { "PDV_", "", "" }, lu);
+    Assert.True(DATA_Interface.load("PDV-00"));
+    Assert.False(DATA_Interface.load("A101"));
+    Assert.Equal("PDV_", DATA_Interface.prefixe_plans);
   }
 
   [Fact]

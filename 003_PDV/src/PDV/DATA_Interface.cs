@@ -558,7 +558,7 @@ namespace PDV
                 }
             }
             t.Commit();
-            return false;
+            return true;
         }
 
 
@@ -583,8 +583,8 @@ namespace PDV
                 GestionnaireStreamWriter.EcritStreamWriter("\n\t\t- Relatives à la présentation: " + vs.Name);
                 vsTpl = vs;
                 // The dictionary indexer throws when the sheet number is not a key. In that case
-                // saver keeps whatever it held before this call, and the null check below decides
-                // between defaults and loading.
+                // saver is cleared, so the null check below applies the defaults instead of loading
+                // the saver of a sheet read earlier.
                 try
                 {
                     DATA_savers.saverEnCours = saver = DATA_savers.saversList[vs.SheetNumber];
@@ -592,6 +592,7 @@ namespace PDV
                 }
                 catch
                 {
+                    DATA_savers.saverEnCours = saver = null;
                     GestionnaireStreamWriter.EcritStreamWriter("\n\t\t\t-Famille de sauvegarde INTROUVABLE");
                 }
             }
@@ -611,8 +612,9 @@ namespace PDV
                 // does not carry, or fails to read, keeps its default value instead of a value
                 // left over from a previously loaded sheet.
                 setDefault();
-                // vs is passed so that loadFamToGestPDV skips the VStemplate lookup, because vsTpl
-                // was already set to this sheet above.
+                // setDefault has cleared vsTpl: it is set to this sheet again, and vs is passed so
+                // that loadFamToGestPDV skips the VStemplate lookup.
+                vsTpl = vs;
                 loadFamToGestPDV(saver, vs);
                 return true;
             }
@@ -635,11 +637,12 @@ namespace PDV
                 }
                 catch
                 {
+                    DATA_savers.saverEnCours = saver = null;
                     GestionnaireStreamWriter.EcritStreamWriter("\n\t\t\t-Famille de sauvegarde INTROUVABLE");
                 }
             }
-            // As in load(ViewSheet), a failed lookup above leaves saver at its previous value, so
-            // this check only sees null when nothing was ever assigned.
+            // As in load(ViewSheet), a failed lookup above clears saver, so an unknown sheet
+            // number gets the defaults and false.
             if (saver == null || DATA_savers.saversList.Count < 1)
             {
                 GestionnaireStreamWriter.EcritStreamWriter("\n\t\t- Saver non trouvé, set default");

@@ -142,7 +142,7 @@ namespace UTILS_layout
         {
             if (vs == null) return;
             DATA_Interface.load(vs);
-            // load resets vsTpl through setDefault; the opened sheet is the template.
+            // load sets vsTpl only for a sheet with a saver; the opened sheet, saved or new, is the template.
             DATA_Interface.vsTpl = selectedVS = vs;
             RecuperateurPresentation.reset();
             RecuperateurPresentation.RecupereModele(vs);

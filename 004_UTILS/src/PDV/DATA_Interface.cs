@@ -153,8 +153,8 @@ namespace PDV
 
         /// <summary>
         /// Writes every field into the matching parameter of the sheet's saver, creating the saver
-        /// first when the sheet has none. It returns false on every path, including after a
-        /// successful commit, so callers cannot use the result to tell whether the save worked.
+        /// first when the sheet has none. It returns true once the save is committed, false when
+        /// no saver could be created.
         /// </summary>
         internal static bool save(ViewSheet vs)
         {
@@ -542,7 +542,7 @@ namespace PDV
             // The commit covers every Set call above. Any exception that is not caught, such as
             // one from a flag Set, leaves saveTrans open.
             saveTrans.Commit();
-            return false;
+            return true;
         }
 
         /// <summary>
@@ -566,8 +566,8 @@ namespace PDV
             string vsname = "null";
             if(vs != null) vsname = vs.Name;
             GestionnaireStreamWriter.EcritStreamWriter("\n\t- Chargement des données dans le gestionnaire, vs: " + vsname);
-            // vsTpl is set only when at least one saver exists. With an empty list, the previous
-            // template sheet stays in place even though defaults are applied.
+            // vsTpl is set only when at least one saver exists. setDefault clears it again, and it
+            // is set back from vs only when this sheet's saver is loaded.
             if (vs != null && DATA_savers.saversList.Count > 0)
             {
                 GestionnaireStreamWriter.EcritStreamWriter("\n\t\t- Relatives à la présentation: " + vs.Name);
@@ -575,12 +575,14 @@ namespace PDV
                 try
                 {
                     // The dictionary indexer throws KeyNotFoundException when the sheet has no
-                    // saver. The catch only logs this, and saver keeps its earlier value.
+                    // saver. The catch then clears saver, so the defaults are applied instead of
+                    // the saver of a sheet read earlier.
                     DATA_savers.saverEnCours = saver = DATA_savers.saversList[vs.SheetNumber];
                     GestionnaireStreamWriter.EcritStreamWriter("\n\t\t\t-Famille de sauvegarde trouvée");
                 }
                 catch
                 {
+                    DATA_savers.saverEnCours = saver = null;
                     GestionnaireStreamWriter.EcritStreamWriter("\n\t\t\t-Famille de sauvegarde INTROUVABLE");
                 }
             }
@@ -595,8 +597,9 @@ namespace PDV
                 // Defaults go in first, so that parameters missing from the saver do not keep
                 // values from another sheet.
                 setDefault();
-                // Passing vs means the VStemplate parameter is skipped, because vsTpl was already
-                // set from vs.
+                // setDefault has cleared vsTpl: it is set from vs again, and passing vs means the
+                // VStemplate parameter is skipped.
+                vsTpl = vs;
                 loadFamToGestPDV(saver, vs);
             }
             return true;
@@ -604,7 +607,7 @@ namespace PDV
 
         /// <summary>
         /// Returns false only when defaults were applied. As in the ViewSheet overload, a failed
-        /// key lookup leaves the earlier saver in place, and that saver is what gets loaded.
+        /// key lookup clears the saver, so an unknown sheet number gets the defaults.
         /// </summary>
         internal static bool load(string sheetNumber)
         {
@@ -618,6 +621,7 @@ namespace PDV
                 }
                 catch
                 {
+                    DATA_savers.saverEnCours = saver = null;
                     GestionnaireStreamWriter.EcritStreamWriter("\n\t\t\t-Famille de sauvegarde INTROUVABLE");
                 }
             }
