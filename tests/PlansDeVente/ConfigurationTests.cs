@@ -208,6 +208,51 @@ public class ConfigurationTests : EssaiPlansDeVente
   }
 
   [Fact]
+  public void Les_vues_marquees_d_un_modele_se_relisent_malgre_les_autres_schemas_du_meme_nom()
+  {
+    Ouvre();
+    Assert.True(Init());
+    var modele = doc;
+    var vue = (View)doc.GetElement(new ElementId(300));
+    dataStorer.store(vue, "A01", "0", "plan", "");
+
+    // un modèle marqué lors d'une autre session apporte en mémoire un autre schéma complet de même nom
+    Ouvre();
+    var autre = (View)doc.GetElement(new ElementId(300));
+    using (var t = new Transaction(doc, "marque d'une autre session"))
+    {
+      t.Start();
+      var sb = new SchemaBuilder(Guid.NewGuid());
+      sb.SetSchemaName("RalneFen_data");
+      foreach (var champ in new[] { "view_generating_value", "view_lvl_value", "vs_template_value", "view_type" }) sb.AddSimpleField(champ, typeof(string));
+      var ancien = sb.Finish();
+      var e = new Entity(ancien);
+      e.Set(ancien.GetField("view_type"), "plan");
+      autre.SetEntity(e);
+      t.Commit();
+    }
+    Assert.True(Init());
+    Assert.Equal(new[] { autre }, VuesMarquees("plan"));
+
+    // chaque modèle relit ses propres marques, même quand un schéma incomplet vient après le sien
+    doc = modele;
+    uiapp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+    Assert.True(Init());
+    Assert.Equal(new[] { vue }, VuesMarquees("plan"));
+    using (var t = new Transaction(doc, "ancien stockage"))
+    {
+      t.Start();
+      var sb = new SchemaBuilder(Guid.NewGuid());
+      sb.SetSchemaName("RalneFen_data");
+      sb.AddSimpleField("view_generating_value", typeof(string));
+      sb.Finish();
+      t.Commit();
+    }
+    Assert.True(Init());
+    Assert.Equal(new[] { vue }, VuesMarquees("plan"));
+  }
+
+  [Fact]
   public void Sans_connexion_la_commande_s_arrete_a_son_controle()
   {
     Ouvre();

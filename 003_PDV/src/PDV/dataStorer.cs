@@ -31,7 +31,7 @@ namespace PDV
         /// <summary>
         /// Loads the existing schema only when it has all four fields. A schema with the expected
         /// name but missing fields is erased together with all its entities, and a new schema is
-        /// then built under a fresh GUID.
+        /// built under a fresh GUID when no complete one is in memory.
         /// </summary>
         static internal bool init(Document idoc)
         {
@@ -73,7 +73,11 @@ namespace PDV
                                 "\n\t- listeFields.Contains(view_type)" + listeFields.Contains("view_type"));
 
 
-                            if (listeFields.Contains("view_generating_value") && listeFields.Contains("view_lvl_value") && listeFields.Contains("vs_template_value") && listeFields.Contains("view_type"))
+                            // Several complete schemas of this name can be in memory, one per session
+                            // that built it: the first one is taken, unless the document holds
+                            // entities of a later one, whose tags it then reads.
+                            if (listeFields.Contains("view_generating_value") && listeFields.Contains("view_lvl_value") && listeFields.Contains("vs_template_value") && listeFields.Contains("view_type")
+                                && (schema == null || new FilteredElementCollector(doc).OfClass(typeof(View)).Cast<View>().Any(v => v.GetEntity(sch).IsValid())))
                             {
                                 schema = sch;
                                 UTILS.GestionnaireStreamWriter.EcritStreamWriter(
@@ -82,7 +86,8 @@ namespace PDV
                                 "\n\n Schema CHARGE");
                             }
                             // This block runs after the check above and only when at least one
-                            // field is missing, so a complete schema is never erased here.
+                            // field is missing, so a complete schema is never erased here, and one
+                            // already taken is kept.
                             if (!listeFields.Contains("view_generating_value") || !listeFields.Contains("view_lvl_value") || !listeFields.Contains("vs_template_value") || !listeFields.Contains("view_type"))
                             {
                                 try
@@ -96,7 +101,6 @@ namespace PDV
                                         // used the old layout. Views tagged with it will no longer
                                         // be found by retrieve.
                                         Schema.EraseSchemaAndAllEntities(sch, true);
-                                        schema = null;
                                         tEraseSchema.Commit();
                                     }
                                     UTILS.GestionnaireStreamWriter.EcritStreamWriter(

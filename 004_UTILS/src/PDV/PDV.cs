@@ -308,15 +308,18 @@ namespace PDV
 
 
                             // The schema is accepted only with exactly these four field names, the
-                            // same names that store and retrieve read.
-                            if (listeFields.Contains("view_generating_value") && listeFields.Contains("view_lvl_value") && listeFields.Contains("vs_template_value") && listeFields.Contains("view_type"))
+                            // same names that store and retrieve read. Several such schemas can be in
+                            // memory, one per session that built it: the first one is taken, unless
+                            // the document holds entities of a later one, whose tags it then reads.
+                            if (listeFields.Contains("view_generating_value") && listeFields.Contains("view_lvl_value") && listeFields.Contains("vs_template_value") && listeFields.Contains("view_type")
+                                && (schema == null || new FilteredElementCollector(doc).OfClass(typeof(View)).Cast<View>().Any(v => v.GetEntity(s).IsValid())))
                             {
                                 schema = s;
                                 GestionnaireStreamWriter.EcritStreamWriter("\n\t- ALL TRUE");
                                 GestionnaireStreamWriter.EcritStreamWriter("\n\n Schema CHARGE");
                             }
-                            // This is the exact negation of the test above, so a schema with the
-                            // right name is always either adopted or erased.
+                            // This is the negation of the field test above, so a schema with the
+                            // right name is either complete or erased, and one already taken is kept.
                             if (!((listeFields.Contains("view_generating_value") && listeFields.Contains("view_lvl_value") && listeFields.Contains("vs_template_value"))
                                    && listeFields.Contains("view_type")))
                             {
@@ -334,7 +337,6 @@ namespace PDV
                                         // other documents hold entities of this schema, so data
                                         // stored in every open document under it is lost as well.
                                         Autodesk.Revit.DB.ExtensibleStorage.Schema.EraseSchemaAndAllEntities(s, true);
-                                        schema = null;
                                         t.Commit();
                                     }
 
@@ -354,7 +356,7 @@ namespace PDV
 
                         }
                     }
-                    // Also reached after an erase, because erasing resets schema to null.
+                    // Reached when no complete schema of this name is in memory.
                     if (schema == null)
                     {
                         // if it doesn't find one with the name, creates a new one 
