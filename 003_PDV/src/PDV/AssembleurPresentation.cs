@@ -139,7 +139,7 @@ namespace PDV
                         // If the sheet found for this apartment has the same number as the
                         // template sheet chosen in the interface, it is the template itself, so
                         // the apartment is skipped rather than offering to delete the template.
-                        if (((ViewSheet)recenseFeuilles.First()).SheetNumber == DATA_Interface.vsTpl.SheetNumber)
+                        if (DATA_Interface.vsTpl != null && ((ViewSheet)recenseFeuilles.First()).SheetNumber == DATA_Interface.vsTpl.SheetNumber)
                         {
                             TaskDialog.Show(GLOBAL.Langue["W_Title"][GLOBAL.Language], GLOBAL.Langue["W_p_modele"][GLOBAL.Language]);
                             continue;
@@ -165,12 +165,12 @@ namespace PDV
                     if (remplaceFeuille && feuilleCorrespondante != null)
                     {
                         //Suppression de la feuille
+                        // Sheets are only searched in the host document, so deletion also
+                        // happens there, whichever document is being processed.
+                        Transaction t2 = new Transaction(documentHote, GLOBAL.Langue["T_DEL_sheet"][GLOBAL.Language]);
                         try
                         {
                             GestionnaireStreamWriter.EcritStreamWriter("\n\t\t- Suppression de la présentations existante: " + nomFeuille);
-                            // Sheets are only searched in the host document, so deletion also
-                            // happens there, whichever document is being processed.
-                            Transaction t2 = new Transaction(documentHote, GLOBAL.Langue["T_DEL_sheet"][GLOBAL.Language]);
                             t2.Start();
                             // The title block id is excluded from the deletion list. If no title
                             // block is found, First() throws, the empty catch leaves
@@ -207,6 +207,9 @@ namespace PDV
                         }
                         catch
                         {
+                            // Disposing the unfinished transaction rolls it back, so the old sheet
+                            // stays whole and the next transactions can start.
+                            t2.Dispose();
                             TaskDialog.Show(GLOBAL.Langue["W_Title"][GLOBAL.Language], GLOBAL.Langue["W_recrer_F_1"][GLOBAL.Language]
                                 + feuilleCorrespondante.SheetNumber + GLOBAL.Langue["W_recrer_F_2"][GLOBAL.Language]);
                             continue;
@@ -413,6 +416,9 @@ namespace PDV
                                 //on tente d'abord de calquer le niveau de la vue en plan sur le cadre de rognage des plans de la presentation (si un plan)
                                 foreach (KeyValuePair<string, ElementId> kvp in dViewPlans)
                                 {
+                                    // Without a plan viewport on the template sheet there is no place
+                                    // nor type for the plans, which are then not placed.
+                                    if (RecuperateurPresentation.ListPlans.Count < 1) break;
                                     string viewLevel = kvp.Key;
                                     ElementId id = kvp.Value;
                                     // With a single plan, it is centred on the first plan viewport

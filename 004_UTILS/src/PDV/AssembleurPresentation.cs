@@ -129,7 +129,7 @@ namespace PDV
                 {
                     // If the existing sheet is the template sheet itself, the apartment is
                     // skipped, so the template is never deleted.
-                    if (((ViewSheet)eleAll.First()).SheetNumber == DATA_Interface.vsTpl.SheetNumber)
+                    if (DATA_Interface.vsTpl != null && ((ViewSheet)eleAll.First()).SheetNumber == DATA_Interface.vsTpl.SheetNumber)
                     {
                         TaskDialog.Show(UTILS.GLOBAL.Langue["W_Title"][UTILS.GLOBAL.Language], UTILS.GLOBAL.Langue["W_p_modele"][UTILS.GLOBAL.Language]);
                         continue;
@@ -159,10 +159,10 @@ namespace PDV
                 // fresh one.
                 if (replace && vs != null)
                 {
+                    Transaction tr = new Transaction(documentHote, UTILS.GLOBAL.Langue["T_DEL_sheet"][UTILS.GLOBAL.Language]);
                     try
                     {
                         UTILS.GestionnaireStreamWriter.EcritStreamWriter("\n\t\t- Suppression de la présentations existante: " + nomFeuille);
-                        Transaction tr = new Transaction(documentHote, UTILS.GLOBAL.Langue["T_DEL_sheet"][UTILS.GLOBAL.Language]);
                         tr.Start();
 
                         // The title block is left out of the deletion list below. If none is
@@ -187,8 +187,10 @@ namespace PDV
                     }
                     catch
                     {
-                        // Any failure during deletion shows the sheet number and skips this
-                        // apartment, leaving the old sheet to be handled by hand.
+                        // Any failure during deletion rolls the transaction back by disposing it,
+                        // shows the sheet number and skips this apartment, leaving the old sheet
+                        // to be handled by hand.
+                        tr.Dispose();
                         TaskDialog.Show(UTILS.GLOBAL.Langue["W_Title"][UTILS.GLOBAL.Language], UTILS.GLOBAL.Langue["W_recrer_F_1"][UTILS.GLOBAL.Language] + vs.SheetNumber + UTILS.GLOBAL.Langue["W_recrer_F_2"][UTILS.GLOBAL.Language]);
                         continue;
                     }
@@ -391,6 +393,9 @@ namespace PDV
                             Viewport vPport = null;
                             foreach (KeyValuePair<string, ElementId> kvp in dicoPlans)
                             {
+                                // Without a plan viewport on the template sheet there is no place nor
+                                // type for the plans, which are then not placed.
+                                if (UTILS.RecuperateurPresentation.ListPlans.Count < 1) break;
                                 ElementId vlist = kvp.Value;
                                 // With a single level, the plan is centred where the template
                                 // sheet's first plan viewport sits.
