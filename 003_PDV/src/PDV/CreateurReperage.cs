@@ -135,6 +135,7 @@ namespace PDV
                         monViewCree = new CreateurVuePlanNiveaux(documentHote, documentSource, ak, idNiv1Temp, UTILS.MesDonnees.nomGabaritReperage, viewName, 2, false).vueCreated;
                         UTILS.GestionnaireStreamWriter.EcritStreamWriter(
                         "\n\t\t- Vue de repérage créée: " + viewName[0]);
+                        numeroVueCree += 1;
 
 
                         // Generic annotation instances are read from the locator viewport's view
@@ -184,8 +185,6 @@ namespace PDV
 
                     catch (Exception e)
                     {
-                        // numeroVueCree is never incremented, so the reported success count is
-                        // always 0.
                         numeroVueNonCree += 1;
 
 

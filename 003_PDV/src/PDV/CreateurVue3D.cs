@@ -70,7 +70,7 @@ namespace PDV
                     using (SubTransaction st = new SubTransaction(doc))
                     {
                         st.Start();
-                        vueCreated.CropBox.Enabled = false;
+                        vueCreated.CropBoxActive = false;
                         vueCreated.ViewTemplateId = new ElementId(-1);
                         st.Commit();
                     }

@@ -151,6 +151,7 @@ namespace PDV
 
                     tempView = mycreateurvue.vueCreated;
                     GestionnaireStreamWriter.EcritStreamWriter("\n\t\t- Vue de repérage créée: " + aptPlanName[0]);
+                    nbVuesCreeesSansErreur++;
 
 
 
@@ -168,9 +169,9 @@ namespace PDV
                             annotationsElemIdList.Add(annotation.Id);
                         }
                         //puis on les copie dans la vue de repérage qui vient d'être créée
+                        Transaction myT = new Transaction(GLOBAL.docSource);
                         try
                         {
-                            Transaction myT = new Transaction(GLOBAL.docSource);
                             myT.Start("Copie des annotations sur la vue de repérage");
                             // A zero translation keeps the annotations at the same coordinates as
                             // in the template view.
@@ -179,6 +180,9 @@ namespace PDV
                         }
                         catch (Exception ex5)
                         {
+                            // Disposing the unfinished transaction rolls it back, so the next
+                            // transactions on the document can start.
+                            myT.Dispose();
                             GestionnaireStreamWriter.EcritStreamWriter("-ECHEC de la copie des annotations sur la vue: " + tempView.Name);
                         }
                     }
@@ -188,6 +192,7 @@ namespace PDV
                 }
                 catch (Exception ex)
                 {
+                    nbVuesErreur++;
                     GestionnaireStreamWriter.EcritStreamWriter("\n\t\t- IMPOSSIBLE DE CREER LA VUE DE REPERAGE");
                     GestionnaireStreamWriter.EcritStreamWriter("*****" + ex.ToString() + "******");
                 }
