@@ -97,8 +97,8 @@ namespace PDV
             /*Récupère les cropbox*/
             ElementId id0 = activeView.GetTypeId();
             // The crop box is found as the non-type element sharing the view's type id and name
-            // but with a different id. When none is found, elemCropBox is null and dereferencing
-            // it throws.
+            // but with a different id. When none is found, the view cannot be turned and false is
+            // returned.
             var CropBoxes = new FilteredElementCollector(UTILS.GLOBAL.docSource)
             .WherePasses(new ElementIsElementTypeFilter(true))
             .Where(x => x.GetTypeId() == id0 && x.Name == activeView.Name && x.Id != activeView.Id);
@@ -111,6 +111,10 @@ namespace PDV
             if (CropBoxes.Count() > 0)
             {
                 elemCropBox = CropBoxes.First();
+            }
+            else
+            {
+                return false;
             }
             maVerif += "\r\n id de la cropBox de la vue " + elemCropBox.Id?.ToString();
 

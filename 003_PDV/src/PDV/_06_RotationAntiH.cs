@@ -48,8 +48,8 @@ namespace PDV
             Rotateur COAH = new Rotateur(uidoc, uiapp, doc);
 
 
-            // Any exception thrown during the rotation is swallowed and the command still reports
-            // Succeeded; only an explicit false return from rotateView gives Failed.
+            // An exception thrown during the rotation ends the command as Failed with its message,
+            // which Revit shows; an explicit false return from rotateView also gives Failed.
             try
             {
                 if (!COAH.rotateView(false))
@@ -57,7 +57,11 @@ namespace PDV
                     return Result.Failed;
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                message = ex.Message;
+                return Result.Failed;
+            }
 
             return Result.Succeeded;
 
@@ -204,8 +208,8 @@ namespace PDV
                 planId = myView.Id;
 
                 // Each view is rotated in its own transaction inside TourneVue, before the marker
-                // transaction below is opened.
-                UTILS_polygones.TourneVue(GLOBAL.uidoc, planId, angleEnCours, true);
+                // transaction below is opened; a view that cannot be turned stops the rotation.
+                if (!UTILS_polygones.TourneVue(GLOBAL.uidoc, planId, angleEnCours, true)) return false;
 
 
                 double rotationFam = 0;

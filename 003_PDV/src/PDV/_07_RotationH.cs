@@ -32,11 +32,12 @@ namespace PDV
             // The rotator relies on the presentation data being loaded here.
             RecuperateurPresentation.init(uiApp, uidoc, doc);
             Rotateur monRotateur = new Rotateur(uidoc, uiApp, doc);
+            // An exception thrown during the rotation ends the command as Failed with its message.
             try
             {
                 if (monRotateur.rotateView(true) == false) { return Result.Failed; }
             }
-            catch { }
+            catch (System.Exception ex) { message = ex.Message; return Result.Failed; }
 
             return Result.Succeeded;
 

@@ -48,8 +48,11 @@ namespace PDV
                     return Autodesk.Revit.UI.Result.Failed;
             }
             
-            catch
+            catch (System.Exception ex)
             {
+                // An exception thrown during the rotation also ends it as Failed, with its message.
+                message = ex.Message;
+                return Autodesk.Revit.UI.Result.Failed;
             }
            
             return Autodesk.Revit.UI.Result.Succeeded;
