@@ -85,12 +85,14 @@ namespace PDV
                             t.Commit();
                         }
 
+                        dataStorer.release();
+                        INIT_Master.flushStatic();
                         return Result.Succeeded;
 
                     }
                     else
 
-                    { return Result.Succeeded; }
+                    { dataStorer.release(); INIT_Master.flushStatic(); return Result.Succeeded; }
                 }
                 //-----------------------------
                 //2) Mise en production simple

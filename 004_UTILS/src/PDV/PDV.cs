@@ -105,8 +105,12 @@ namespace PDV
                         // transaction commits.
                         doc.Delete(DATA_savers.saversList[form.selectedVS.SheetNumber].Id);
                         tx.Commit();
+                        dataStorer.release();
+                        INIT_Master.flushStatic();
                         return Result.Succeeded;
                     }
+                    dataStorer.release();
+                    INIT_Master.flushStatic();
                     return Result.Succeeded;
                 }
             }
