@@ -134,6 +134,9 @@ namespace PDV
                 //variables pour le calcul de la position du centre de gravité
                 double Cx = 0;
                 double Cy = 0;
+                // The sums below are signed, so they are divided by the signed area: negative for a
+                // clockwise loop.
+                double aireSignee = 0;
                 for (int i = 0; i < _listeSommets.Count(); i++)
                 {
                     Coordonnee ptJ = _listeSommets[i];
@@ -144,9 +147,10 @@ namespace PDV
                     double facteur = ptJ.X * ptK.Y - ptK.X * ptJ.Y;
                     Cx += (ptJ.X + ptK.X) * facteur;
                     Cy += (ptJ.Y + ptK.Y) * facteur;
+                    aireSignee += 0.5 * facteur;
                 }
-                Cx = Cx / (6 * aire);
-                Cy = Cy / (6 * aire);
+                Cx = Cx / (6 * aireSignee);
+                Cy = Cy / (6 * aireSignee);
                 return new Coordonnee(Cx, Cy);
             }
         }
@@ -161,7 +165,7 @@ namespace PDV
         {
             string affiche = $"Vérification PointParparametre pour parametre = {parametre}";
             double parametreBis;
-            if (parametre > 0)
+            if (parametre >= 0)
             {
                 // The parameter is reduced modulo the perimeter.
                 parametreBis = parametre % perimetre;
@@ -170,35 +174,34 @@ namespace PDV
             {
                 // A negative parameter is moved into the perimeter range, for example -1 with a
                 // perimeter of 10 gives 9.
-                parametreBis = parametre % perimetre + perimetre;
+                parametreBis = (parametre % perimetre + perimetre) % perimetre;
             }
             affiche += $"\r\n parametreB = {parametreBis}";
             //boucle pour trouver le bon tronçon
             int n = 0;
             double parametreTemp = 0;
-            Coordonnee pointFinal = new Coordonnee(0, 0);
+            Coordonnee pointFinal = null;
             //on sort immédiatement si pour n=0, kparametre est égal au périmètre, car alors on a fait le tour de la Boucle
             while (parametreTemp < perimetre)
             {
                 //trucage pour rendre la boucle circulaire si le numero du sommet final deasse le nombre de sommet
                 int k = n == _listeSommets.Count() - 1 ? 0 : n + 1;
                 affiche += $"\r\n\t i={n}, iS = {k}, sommet1 = {_listeSommets[n]}, sommet2 = {_listeSommets[k]}, longueurTemp = {parametreTemp} et longueur du morceau = {(_listeSommets[k] - _listeSommets[n]).longueur}";
-                // The first side whose cumulative end length exceeds the parameter is the side
-                // that contains the point.
-                if ((parametreTemp + (_listeSommets[k] - _listeSommets[n]).longueur) > parametre)
+                // The first side whose cumulative end length exceeds the reduced parameter is the
+                // side that contains the point.
+                if ((parametreTemp + (_listeSommets[k] - _listeSommets[n]).longueur) > parametreBis)
                 {
                     //cas où c'est le morceau qu'il nous fallait
                     Coordonnee directionN = (_listeSommets[k] - _listeSommets[n]);
-                    pointFinal = _listeSommets[n] + ((parametre - parametreTemp) * directionN / directionN.longueur);
+                    pointFinal = _listeSommets[n] + ((parametreBis - parametreTemp) * directionN / directionN.longueur);
                     break;
                 }
                 parametreTemp += (_listeSommets[k] - _listeSommets[n]).longueur;
                 n = k;
             }
             if (afficheMessage) { UTILS.GestionnaireStreamWriter.EcritStreamWriter(affiche); }
-            // Null is returned both when the point lies within 1e-10 of the origin and when no
-            // side matched, since pointFinal then stays at the origin. Callers must handle null.
-            if (pointFinal.longueur < 1E-10) { return null; }
+            // Null is returned when no side matched. Callers must handle null.
+            if (pointFinal == null) { return null; }
             return pointFinal;
         }
         /// <summary>
@@ -436,9 +439,10 @@ namespace PDV
                 }
                 affiche += $"\r\n\t\t\t\t\t Aire mini : {UnitUtils.ConvertFromInternalUnits(petiteAire, DisplayUnitType.DUT_SQUARE_METERS)} pour l'indice {iPetiteAire}";
                 // The vertex with the smallest area is removed repeatedly until the smallest
-                // remaining area is at least precisionAire. Areas are in Revit internal units
-                // (square feet); the conversion to square metres is only for the log.
-                if (petiteAire < precisionAire)
+                // remaining area is at least precisionAire, or three vertices remain. Areas are in
+                // Revit internal units (square feet); the conversion to square metres is only for
+                // the log.
+                if (petiteAire < precisionAire && Count() > 3)
                 {
                     //Etape 2.2 : suppression du sommet et de l'aire correspondant au sommet
                     _listeSommets.RemoveAt(iPetiteAire);

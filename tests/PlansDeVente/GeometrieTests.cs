@@ -1,0 +1,41 @@
+// Règles de géométrie des plans de vente : boucles de sommets.
+using System;
+using System.Linq;
+using PDV;
+using Xunit;
+
+public class GeometrieTests : EssaiPlansDeVente
+{
+  static Boucle BoucleDe(params double[] xy)
+  {
+    return new Boucle(Enumerable.Range(0, xy.Length / 2).Select(i => new Coordonnee(xy[2 * i], xy[2 * i + 1])).ToList());
+  }
+
+  static string Texte(Coordonnee c) { return c == null ? "null" : Math.Round(c.X, 9) + "," + Math.Round(c.Y, 9); }
+
+  [Fact]
+  public void Le_point_d_une_boucle_a_un_parametre_se_lit_modulo_son_perimetre()
+  {
+    var carre = BoucleDe(0, 0, 2, 0, 2, 2, 0, 2);
+
+    // un paramètre négatif compte à rebours depuis le premier sommet, un au-delà du périmètre repart du début
+    Assert.Equal(new[] { "0,1", "1,0", "0,0" }, new[] { -1.0, 9, 8 }.Select(p => Texte(carre.PointParParametre(p))));
+  }
+
+  [Fact]
+  public void Le_centre_d_une_boucle_ne_depend_pas_de_son_sens()
+  {
+    Assert.Equal("2,2", Texte(BoucleDe(1, 1, 3, 1, 3, 3, 1, 3).Centre));
+    Assert.Equal("2,2", Texte(BoucleDe(1, 3, 3, 3, 3, 1, 1, 1).Centre));
+  }
+
+  [Fact]
+  public void La_simplification_d_une_boucle_plus_petite_que_le_seuil_en_garde_un_triangle()
+  {
+    var boucle = BoucleDe(0, 0, 0.1, 0, 0.1, 0.1, 0, 0.1);
+
+    boucle.SimplificationVisvalingam(1);
+
+    Assert.Equal(3, boucle.Count());
+  }
+}
