@@ -1,8 +1,11 @@
-// Règles de géométrie des plans de vente : boucles de sommets.
+// Règles de géométrie des plans de vente : boucles de sommets, cotation d'une pièce.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using Autodesk.Revit.DB;
 using PDV;
 using Xunit;
+using View = Autodesk.Revit.DB.View;
 
 public class GeometrieTests : EssaiPlansDeVente
 {
@@ -37,5 +40,25 @@ public class GeometrieTests : EssaiPlansDeVente
     boucle.SimplificationVisvalingam(1);
 
     Assert.Equal(3, boucle.Count());
+  }
+
+  [Fact]
+  public void La_cotation_d_une_piece_non_placee_ne_trace_rien()
+  {
+    Ouvre();
+    var vue = (View)doc.GetElement(new ElementId(300));
+    ElementId piece;
+    using (var t = new Transaction(doc, "Pièce non placée"))
+    {
+      t.Start();
+      piece = doc.Create.NewRoom(doc.Phases.get_Item(1)).Id;
+      t.Commit();
+    }
+    var cadre = new List<Line> { Line.CreateBound(new XYZ(0, 0, 0), new XYZ(10, 0, 0)), Line.CreateBound(new XYZ(10, 0, 0), new XYZ(10, 10, 0)),
+      Line.CreateBound(new XYZ(10, 10, 0), new XYZ(0, 10, 0)), Line.CreateBound(new XYZ(0, 10, 0), new XYZ(0, 0, 0)) };
+
+    CotationPieces.TraceCotationsPiece(vue, doc, piece, cadre);
+
+    Assert.Empty(new FilteredElementCollector(doc, vue.Id).OfClass(typeof(Dimension)));
   }
 }

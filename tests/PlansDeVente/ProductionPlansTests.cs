@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
+using Newtonsoft.Json.Linq;
 using PDV;
 using UTILS;
 using UTILS_layout;
@@ -41,6 +43,30 @@ public class ProductionPlansTests : EssaiPlansDeVente, IDisposable
     return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2} {3}", p.Min(q => q.X), p.Min(q => q.Y), p.Max(q => q.X), p.Max(q => q.Y));
   }
 
+  static bool DansLeCadrage(View v, BoundingBoxXYZ b)
+  {
+    var p = v.GetCropRegionShapeManager().GetCropShape().Single().Select(c => c.GetEndPoint(0)).ToList();
+    return b.Min.X >= p.Min(q => q.X) && b.Min.Y >= p.Min(q => q.Y) && b.Max.X <= p.Max(q => q.X) && b.Max.Y <= p.Max(q => q.Y);
+  }
+
+  /// <summary>Ouvre pdv.json et son lien, complétés par l'essai d'éléments ajoutés à l'un ou à l'autre.</summary>
+  void OuvreAvec(Action<JArray> hote, Action<JArray> lien = null)
+  {
+    var dossier = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pdv-" + Guid.NewGuid())).FullName;
+    foreach (var f in new[] { Tuple.Create("pdv.json", hote), Tuple.Create("pdv-lien.json", lien) })
+    {
+      var modele = JObject.Parse(File.ReadAllText(Path.Combine(Fenetres.Depot, "stubs", "Revit", "samples", f.Item1)));
+      if (f.Item2 != null) f.Item2((JArray)modele["elements"]);
+      File.WriteAllText(Path.Combine(dossier, f.Item1), modele.ToString());
+    }
+    Ouvre(Path.Combine(dossier, "pdv.json"));
+  }
+
+  static JObject Piece(int id, int niveau, string logement, params double[][] contour)
+  {
+    return JObject.FromObject(new { id, classe = "Room", nom = "Pièce " + id, niveau, parametres = new Dictionary<string, object> { { "Numéro", id.ToString() }, { "Logement", logement } }, contour = new[] { contour } });
+  }
+
   [Fact]
   public void Le_mode_1_fait_un_plan_cadre_et_annote_par_niveau_de_chaque_logement_choisi()
   {
@@ -63,6 +89,26 @@ public class ProductionPlansTests : EssaiPlansDeVente, IDisposable
     Assert.Equal(new[] { "Lignes fines", "Lignes larges" }, new FilteredElementCollector(doc).OfClass(typeof(GraphicsStyle)).Select(g => g.Name).OrderBy(n => n));
     // chaque plan a été compté au serveur
     Assert.Equal("Jeton invalide ou expiré, veuillez vous reconnecter.", RalneFen_Environnement.GLOBALDATA.SI.Response);
+  }
+
+  [Fact]
+  public void Les_cotes_mesurent_chaque_piece_entre_ses_cotes_opposes_quelle_que_soit_son_orientation()
+  {
+    OuvreAvec(hote =>
+    {
+      // F01 : un rectangle de 20 sur 10 tourné de 30° ; G01 : un L de 20 sur 20 dont le premier côté, en haut, va vers la gauche
+      hote.Add(Piece(252, 2, "F01", new[] { 0.0, -60 }, new[] { 17.320508, -50 }, new[] { 12.320508, -41.339746 }, new[] { -5.0, -51.339746 }));
+      hote.Add(Piece(253, 2, "G01", new[] { 130.0, -30 }, new[] { 110.0, -30 }, new[] { 110.0, -50 }, new[] { 120.0, -50 }, new[] { 120.0, -40 }, new[] { 130.0, -40 }));
+    });
+    DemandePlans(f => { f.cb_cotes.Checked = true; }, "F01", "G01");
+    Assert.True(Produit());
+
+    var plans = PlansCrees();
+    var cotes = plans.Select(v => new FilteredElementCollector(doc, v.Id).OfClass(typeof(Dimension)).Cast<Dimension>().ToList()).ToList();
+    // chaque cote va d'un côté à l'autre sur leur partie commune, le plus loin possible l'un de l'autre
+    Assert.Equal(new[] { 10.0, 20.0 }, cotes[0].Select(c => Math.Round(c.Value.Value, 6)).OrderBy(x => x));
+    Assert.All(cotes[0], c => Assert.True(DansLeCadrage(plans[0], c.get_BoundingBox(plans[0]))));
+    Assert.Equal(new[] { 20.0, 20.0 }, cotes[1].Select(c => Math.Round(c.Value.Value, 6)));
   }
 
   [Fact]

@@ -29,6 +29,7 @@ namespace PDV
 
             // Traces pour le dessin
             // 0. Quel paramètre de pièce a-t-on à modifier ?
+            fillRoomParameters = false;
             if (DATA_Interface.pgd)
             {
                 MesDonnees.parametreLongueurPiece = null;
@@ -43,8 +44,7 @@ namespace PDV
                         if (p.Definition.Name == DATA_Interface.paramDim_X) { MesDonnees.parametreLongueurPiece = p.Definition; }
                         if (p.Definition.Name == DATA_Interface.paramDim_Y) { MesDonnees.parametreLargeurPiece = p.Definition; }
                     }
-                    // The flag is only ever set to true here, so once set it stays true for later
-                    // views even if a later lookup fails.
+                    // The flag, cleared above on each call, is set only when both are found.
                     if (!(MesDonnees.parametreLongueurPiece == null) && !(MesDonnees.parametreLargeurPiece == null)) { fillRoomParameters = true; }
                 }
                 catch { }
@@ -115,6 +115,7 @@ namespace PDV
 
             // Traces pour le dessin
             // 0. Quel paramètre de pièce a-t-on à modifier ?
+            fillRoomParameters = false;
             if (DATA_Interface.pgd)
             {
                 MesDonnees.parametreLongueurPiece = null;

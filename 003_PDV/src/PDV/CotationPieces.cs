@@ -14,7 +14,8 @@ namespace PDV
         /// </summary>
         static internal void CleanCotationPiece(View vue)
         {
-            IEnumerable<Element> cotes = new FilteredElementCollector(GLOBAL.docSource, vue.Id).OfClass(typeof(Dimension));
+            // Listed before deleting: a collector cannot be walked while elements are deleted.
+            IEnumerable<Element> cotes = new FilteredElementCollector(GLOBAL.docSource, vue.Id).OfClass(typeof(Dimension)).ToList();
             List<Element> fragmentsCotationcurve = new FilteredElementCollector(GLOBAL.docSource, vue.Id).OfCategory(BuiltInCategory.OST_Lines).ToList();
             List<Element> toutesLesCotes = new List<Element>();
             foreach (Element fragmentCurve in fragmentsCotationcurve)
@@ -82,11 +83,12 @@ namespace PDV
             GestionnaireStreamWriter.EcritStreamWriter("\n\t\t- Angles calculés : "+angles.Count);
 
             double firstAngle = angles.ElementAt(0).Value;
-            // The other three axis directions are derived from firstAngle and kept in [0, 2π]. For
-            // example, firstAngle = 3π/2 gives second = 0, opposite = π/2, secondOpposite = π.
-            double secondAngle = firstAngle + Math.PI / 2 > 2 * Math.PI ? firstAngle - 3 * Math.PI / 2 : firstAngle + Math.PI / 2;
-            double firstOppositeAngle = firstAngle + Math.PI > 2 * Math.PI ? firstAngle - Math.PI : firstAngle + Math.PI;
-            double secondOppositeAngle = firstAngle + 3 * Math.PI / 2 > 2 * Math.PI ? firstAngle - Math.PI / 2 : firstAngle + 3 * Math.PI / 2;
+            // The other three axis directions are derived from firstAngle and kept in [0, 2π), like
+            // the directions they are compared with. For example, firstAngle = 3π/2 gives second =
+            // 0, opposite = π/2, secondOpposite = π.
+            double secondAngle = firstAngle + Math.PI / 2 >= 2 * Math.PI ? firstAngle - 3 * Math.PI / 2 : firstAngle + Math.PI / 2;
+            double firstOppositeAngle = firstAngle + Math.PI >= 2 * Math.PI ? firstAngle - Math.PI : firstAngle + Math.PI;
+            double secondOppositeAngle = firstAngle + 3 * Math.PI / 2 >= 2 * Math.PI ? firstAngle - Math.PI / 2 : firstAngle + 3 * Math.PI / 2;
 
             List<int> listeIndiceFirstAngle = new List<int>();
             List<int> listeIndiceFirstOppositeAngle = new List<int>();
@@ -365,6 +367,12 @@ namespace PDV
             }
 
             // ajout : on vérifie que le premier des deux angles est celui dont les angles perpendiculaires représentent le plus grand linéaire
+            // With fewer than three directions (a room without boundary, say) there is nothing to
+            // compare; the caller then skips the room.
+            if (listeDirections.Count < 3)
+            {
+                return listeDirections;
+            }
             double[] sommesLongueurs = new double[] { listeDirectionsLongueur[listeDirectionsLongueur.Keys.ElementAt(0)], listeDirectionsLongueur[listeDirectionsLongueur.Keys.ElementAt(1)], listeDirectionsLongueur[listeDirectionsLongueur.Keys.ElementAt(2)] };
             bool trouveDeux, trouveTrois;
             trouveDeux = false;
@@ -720,7 +728,8 @@ namespace PDV
                 horizOuVertic = false;
             }
 
-            if (TesteurDistances(vue, pointProj1, pointProj2, bbox, !horizOuVertic))
+            bool depuisDebut = TesteurDistances(vue, pointProj1, pointProj2, bbox, !horizOuVertic);
+            if (depuisDebut)
             {
                 pointChoisi = pointProj1;
             }
@@ -730,8 +739,12 @@ namespace PDV
             }
             pointProj = contour[tupCotes.Item1].Project(pointChoisi).XYZPoint;
             XYZ dir = contour[tupCotes.Item1].GetEndPoint(1) - contour[tupCotes.Item1].GetEndPoint(0);
-            // The dimension line is shifted by adv_dec_cotes along segment 1 so it sits off the
-            // corner rather than on the wall's end.
+            // The dimension line is shifted by adv_dec_cotes along segment 1, towards its other
+            // end, so it sits off the corner rather than on the wall's end.
+            if (!depuisDebut)
+            {
+                dir = -dir;
+            }
             dir = dir / dir.GetLength() * UnitUtils.ConvertToInternalUnits(DATA_Interface.adv_dec_cotes, DisplayUnitType.DUT_CENTIMETERS);
             pointChoisi = pointChoisi + dir;
             pointProj = pointProj + dir;

@@ -7,8 +7,7 @@ namespace PDV
     static class Cotateur
     {
         /// <summary>
-        /// Static and never reset to false here, so once set it stays true for later calls even if
-        /// the parameters are no longer found.
+        /// Static; each call sets it again, true only when both parameters are found.
         /// </summary>
         internal static bool fillRoomParameters = false;
         /// <summary>
@@ -37,6 +36,7 @@ namespace PDV
 
             #region maj paramètres room
 
+            fillRoomParameters = false;
             if (DATA_Interface.pgd)
             {
                 UTILS.MesDonnees.parametreLongueurPiece = null;
@@ -138,6 +138,7 @@ namespace PDV
 
             #region maj paramètres room
 
+            fillRoomParameters = false;
             if (DATA_Interface.pgd)
             {
                 UTILS.MesDonnees.parametreLongueurPiece = null;

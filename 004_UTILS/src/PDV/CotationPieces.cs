@@ -12,8 +12,8 @@ namespace PDV {
         internal static void CleanCotationPiece(View vue) {
 
             // Every dimension in the view is collected for deletion, not only those made by this
-            // class.
-            IEnumerable<Element> cotesDejaLa = new FilteredElementCollector(GLOBAL.docSource, vue.Id).OfClass(typeof(Dimension));
+            // class. They are listed first, since a collector cannot be walked while deleting.
+            IEnumerable<Element> cotesDejaLa = new FilteredElementCollector(GLOBAL.docSource, vue.Id).OfClass(typeof(Dimension)).ToList();
 
             // Only short detail lines are kept for deletion; these are the witness stubs of length
             // tolerance × 1.2 created by TraceCote. Longer drawn lines are removed from the list
@@ -68,15 +68,16 @@ namespace PDV {
             GestionnaireStreamWriter.EcritStreamWriter("\n\t\t- Angles calculés : " + dirsContour.Count);
 
             double premierAngle = dirsContour.ElementAt(0).Value;
-            // Each offset angle is folded back into [0, 2π] so it can be compared with the angles
-            // from CalculeDirectionsContour. Example: 300° + 90° = 390° becomes 30°.
-            double premierAnglePlus90 = (premierAngle + Math.PI / 2 > 2 * Math.PI)
+            // Each offset angle is folded back into [0, 2π) so it can be compared with the angles
+            // from CalculeDirectionsContour. Example: 300° + 90° = 390° becomes 30°, 180° + 180°
+            // becomes 0°.
+            double premierAnglePlus90 = (premierAngle + Math.PI / 2 >= 2 * Math.PI)
                                             ? premierAngle - 3 * Math.PI / 2
                                             : premierAngle + Math.PI / 2;
-            double premierAnglePlus180 = (premierAngle + Math.PI > 2 * Math.PI)
+            double premierAnglePlus180 = (premierAngle + Math.PI >= 2 * Math.PI)
                                             ? premierAngle - Math.PI
                                             : premierAngle + Math.PI;
-            double premierAnglePlus270 = (premierAngle + 3 * Math.PI / 2 > 2 * Math.PI)
+            double premierAnglePlus270 = (premierAngle + 3 * Math.PI / 2 >= 2 * Math.PI)
                                             ? premierAngle - Math.PI / 2
                                             : premierAngle + 3 * Math.PI / 2;
 
@@ -277,8 +278,9 @@ namespace PDV {
                 }
             }
 
-            // Needs at least three direction groups; this is guaranteed only because the caller
-            // returns early when fewer than four directions were found.
+            // Needs at least three direction groups; with fewer (a room without boundary, say)
+            // the directions are returned as they are and the caller skips the room.
+            if (angles.Count < 3) return angles;
             double[] cumulsDistances = { distances[distances.Keys.ElementAt(0)] ,
                                          distances[distances.Keys.ElementAt(1)] ,
                                          distances[distances.Keys.ElementAt(2)] };
@@ -560,7 +562,8 @@ namespace PDV {
 
         /// <summary>
         /// Places the dimension line perpendicular between the two chosen sides. It starts from the
-        /// end nearer the bbox, then slides adv_dec_cotes centimetres along the first side.
+        /// end nearer the bbox, then slides adv_dec_cotes centimetres along the first side, towards
+        /// its other end.
         /// </summary>
         internal static double TraiteCoteMax(View vue, Document documentHote, SortedDictionary<int, Curve> contour, Tuple<int, int> tupCotes, List<Line> bbox) {
             XYZ refInferieur = new XYZ();
@@ -579,7 +582,8 @@ namespace PDV {
                 || angleToOX1 > 5 * Math.PI / 4 && angleToOX1 < 7 * Math.PI / 4)
                 horizontale = false;
 
-            if (TesteurDistances(vue, refPoint, refFinAnalyse, bbox, !horizontale)) refInferieur = refPoint;
+            bool depuisDebut = TesteurDistances(vue, refPoint, refFinAnalyse, bbox, !horizontale);
+            if (depuisDebut) refInferieur = refPoint;
             else refInferieur = refFinAnalyse;
 
 
@@ -587,6 +591,9 @@ namespace PDV {
 
 
             XYZ direction = contour[tupCotes.Item1].GetEndPoint(1) - contour[tupCotes.Item1].GetEndPoint(0);
+            // From the end point's reference the dimension moves back along the side, so it stays
+            // on the span both sides share.
+            if (!depuisDebut) direction = -direction;
 
             // Scales the side direction to unit length times the offset; at 50 cm the dimension
             // moves 50 cm along the side.
