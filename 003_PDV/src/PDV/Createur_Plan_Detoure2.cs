@@ -582,10 +582,11 @@ namespace PDV
                     else
                     {
                         // A segment reduced to almost nothing by the trim is removed. i and j are
-                        // stepped back so that the same neighbours are processed again.
+                        // stepped back so that the same neighbours are processed again; j stays 0
+                        // when it wraps to the first segment, which the removal does not shift.
                         segmentsContour.RemoveAt(i);
                         i--;
-                        j--;
+                        if (j > 0) j--;
                     }
                     if ((pInt - segmentsContour[j].P1).longueur > MesDonnees.tolerance)
                     {
@@ -630,10 +631,13 @@ namespace PDV
             ElementId elementId = bs.ElementId;
             messageLog += string.Format(" pour l'élément {0}", elementId.IntegerValue);
             Element el = _documentLie.GetElement(elementId);
-            if (el == null)
+            // A wall of a link gives the link instance as ElementId; the wall itself is then looked
+            // up in that link's document.
+            RevitLinkInstance lienDelimitant = el as RevitLinkInstance;
+            if (el == null || lienDelimitant != null)
             {
                 elementId = bs.LinkElementId;
-                el = _documentLie.GetElement(elementId);
+                el = lienDelimitant == null ? _documentLie.GetElement(elementId) : lienDelimitant.GetLinkDocument()?.GetElement(elementId);
                 if (el == null)
                 {
                     messageLog += "\r\n\t\t\t Element responsable du morceau de contour pas trouvé.";
@@ -664,15 +668,16 @@ namespace PDV
                 // Stacked walls are chained: each wall found layered against the current one adds
                 // its own width. Walls already visited are skipped so that the chain cannot loop
                 // back on itself. The loop ends when no new layered wall overlaps this segment by
-                // more than the tolerance.
+                // more than the tolerance. A wall of a link is read in its own document, and its
+                // layered walls are only searched in the document being processed.
                 while (true)
                 {
-                    Wall wallATraite = _documentLie.GetElement(idMurATraiter) as Wall;
+                    Wall wallATraite = wall.Document.GetElement(idMurATraiter) as Wall;
                     epaisseurContour += wallATraite.WallType.Width;
                     messageLog += string.Format(" - ajout de l'épaisseur d'un mur {0}cm", UnitUtils.ConvertFromInternalUnits(wallATraite.WallType.Width, DisplayUnitType.DUT_CENTIMETERS));
                     if (afficheMessages)
                         GestionnaireStreamWriter.EcritStreamWriter(ref messageLog);
-                    if (!RechercheMursFeuilletes(idMurATraiter, out mursTrouves))
+                    if (wall.Document.PathName != _documentLie.PathName || !RechercheMursFeuilletes(idMurATraiter, out mursTrouves))
                         break;
 
                     messageLog += "\r\n\t\t\t\t Recherche de murs feuilletés en cours";
@@ -817,7 +822,8 @@ namespace PDV
                 bool orthogonaliteBas = (Math.PI - angleRotationEtape) < MesDonnees.angleTolerance && angleRotation < MesDonnees.angleTolerance;
                 bool orthogonaliteHaut = (Math.PI - angleRotation) < MesDonnees.angleTolerance && angleRotationEtape < MesDonnees.angleTolerance;
 
-                if (parrallelisme && orthogonaliteBas && orthogonaliteHaut)
+                // Non-parallel walls are skipped; angles on either side of the 0/π wrap are parallel.
+                if (parrallelisme && !orthogonaliteBas && !orthogonaliteHaut)
                 {
                     continue;
                 }
@@ -1299,9 +1305,10 @@ namespace PDV
 
             Boucle sortie = new Boucle(new List<Coordonnee>());
 
-            // NTS rings repeat the first coordinate at the end, so the resulting Boucle holds that
-            // closing point as a vertex too.
-            foreach (Point p in unionPoly.Coordinates)
+            // Only the outer ring is taken: a hole, an area the rooms enclose, is no part of the
+            // outline. NTS rings repeat the first coordinate at the end, so the resulting Boucle
+            // holds that closing point as a vertex too.
+            foreach (Point p in unionPoly.ExteriorRing.Coordinates)
             {
                 sortie.listeSommets.Add(new Coordonnee(p));
             }
@@ -1354,19 +1361,21 @@ namespace PDV
                     if (placeLibre.Count() < 1)
                     {
                         placeLibre.Add(g);
+                        continue;
                     }
-                    for (int j = placeLibre.Count(), l = 0; l < j; l++)
+                    // Each room goes in once, before the first farther room, or last.
+                    bool ajout = false;
+                    for (int j = placeLibre.Count(), l = 0; l < j && !ajout; l++)
                     {
-                        bool ajout = false;
                         if (dist < dicOffsetPtIsole[placeLibre[l]])
                         {
                             placeLibre.Insert(l, g);
                             ajout = true;
                         }
-                        if (!ajout)
-                        {
-                            placeLibre.Add(g);
-                        }
+                    }
+                    if (!ajout)
+                    {
+                        placeLibre.Add(g);
                     }
                 }
 
@@ -1437,8 +1446,8 @@ namespace PDV
             foreach (int ea in dicSegOffset.Keys)
             {
                 // Sides with an offset above 14.5 cm break the current run. A run is closed when
-                // the side before this one belonged to it. Runs still open at the end of the loop
-                // are never added to listeTotale.
+                // the side before this one belonged to it. The run still open at the end of the
+                // loop is added after it.
                 if (dicSegOffset[ea] > distanceGaineMax2)
                 {
                     int eAmont = CotationPieces.EtiquettePrecedente(dicSegOffset, ea);
@@ -1453,6 +1462,10 @@ namespace PDV
                 }
 
                 listeOffet0.Add(ea);
+            }
+            if (listeOffet0.Count() > 0)
+            {
+                listeTotale.Add(listeOffet0);
             }
 
             // When the first run starts at side 0 and the last run ends on the last side, the two
@@ -1853,16 +1866,20 @@ namespace PDV
                 messageLog += " - cas non parallèle, Trim maison - indices supprimés : ";
                 // The side after the zone is removed along with the zone. Vertices are removed
                 // from the highest index down, so earlier indices stay valid while the list
-                // shrinks. The single intersection point is then inserted where the zone began.
+                // shrinks. The single intersection point is then inserted where the zone began,
+                // moved back by the vertices removed before it when the zone wraps past 0.
                 zone.Add(upperIndice);
+                int retiresAvant = 0;
                 while (zone.Count() > 0)
                 {
                     int maxP = zone.Max();
                     outBoucle.listeSommets.RemoveAt(maxP);
                     zone.Remove(maxP);
+                    if (maxP < leftIndice)
+                        retiresAvant++;
                     messageLog += string.Format(" {0}", maxP);
                 }
-                outBoucle.listeSommets.Insert(leftIndice, pInt);
+                outBoucle.listeSommets.Insert(leftIndice - retiresAvant, pInt);
                 messageLog += string.Format(" - intersection {0} ajoutée à la position {1}", pInt, leftIndice);
                 messageLog += " - Trim terminé.";
             }
@@ -1987,13 +2004,17 @@ namespace PDV
                     tCreationPiece.Start();
                     try
                     {
-                        Autodesk.Revit.DB.Architecture.Room r = _documentHote.Create.NewRoom(_vue.GenLevel, new UV(pointTest.X, pointTest.Y));
+                        // The stair point is in its document's coordinates; the room is placed
+                        // at that point in the host, and its outline brought back.
+                        XYZ pointHote = _tfDocumentLie.OfPoint(pointTest);
+                        Autodesk.Revit.DB.Architecture.Room r = _documentHote.Create.NewRoom(_vue.GenLevel, new UV(pointHote.X, pointHote.Y));
 
                         IList<BoundarySegment> listPointsExt;
                         out1 = ContourInterieurPiece(r.Id, out listPointsExt, true);
                         if (out1.aire > MesDonnees.tolerance)
                             pieceTrouvee = true;
                         out1 = ContourExterieurPiece(out1, listPointsExt);
+                        out1 = new Boucle(out1.listeSommets.Select(c => new Coordonnee(_tfDocumentLie.Inverse.OfPoint(c.ConvertitXYZ()))).ToList());
                     }
                     catch
                     {

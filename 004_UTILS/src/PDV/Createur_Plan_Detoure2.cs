@@ -651,14 +651,14 @@ namespace PDV
                 if (pInter != null && (pInter - Sn.P1).longueur <= UTILS.MesDonnees.distanceMaxRallongeContour && (pInter - Snp1.P0).longueur <= UTILS.MesDonnees.distanceMaxRallongeContour)
                 {
                     // A segment that would shrink to about zero length is removed rather than kept
-                    // degenerate. Both indices then shift back one.
+                    // degenerate. Both indices then shift back one, except j when it wraps to 0.
                     if ((segmentsSortants[i].P0 - pInter).longueur > UTILS.MesDonnees.tolerance)
                         segmentsSortants[i] = new Segment2D(segmentsSortants[i].P0, pInter);
                     else
                     {
                         segmentsSortants.RemoveAt(i);
                         i--;
-                        j--;
+                        if (j > 0) j--;
                     }
                     if ((pInter - segmentsSortants[j].P1).longueur > UTILS.MesDonnees.tolerance)
                         segmentsSortants[j] = new Segment2D(pInter, segmentsSortants[j].P1);
@@ -705,12 +705,15 @@ namespace PDV
             //Recherche de l'élément
             ElementId idElement = bs.ElementId;
             message += String.Format(" pour l'élément {0}", idElement.IntegerValue);
-            // Falls back to LinkElementId when the bounding element lives in a linked document.
+            // Falls back to LinkElementId when the bounding element lives in a linked document. A
+            // wall of a link gives the link instance as ElementId; the wall is then looked up in
+            // that link's document.
             Element element = _documentLie.GetElement(idElement);
-            if (element == null)
+            RevitLinkInstance lienDelimitant = element as RevitLinkInstance;
+            if (element == null || lienDelimitant != null)
             {
                 idElement = bs.LinkElementId;
-                element = _documentLie.GetElement(idElement);
+                element = lienDelimitant == null ? _documentLie.GetElement(idElement) : lienDelimitant.GetLinkDocument()?.GetElement(idElement);
                 if (element == null)
                 {
                     // On retourne une segment 2D de même dim que la piece delimitante initiale en l'état (surface parallèle équivalente non calculée)
@@ -750,16 +753,16 @@ namespace PDV
                 // Boucle de recherche de murs feuilletés
                 for (int i = 0; ; i++)
                 {
-                    // Récupération de l'épaisseur d'un mur
-                    Wall murBuff = _documentLie.GetElement(idMT) as Wall;
+                    // Récupération de l'épaisseur d'un mur (dans son document, celui d'un lien au besoin)
+                    Wall murBuff = mur.Document.GetElement(idMT) as Wall;
                     offset += murBuff.WallType.Width;
                     message += string.Format(" - ajout de l'épaisseur d'un mur {0}cm", UnitUtils.ConvertFromInternalUnits(murBuff.WallType.Width, DisplayUnitType.DUT_CENTIMETERS));
 
                     if (afficheMessages == true)
                         GestionnaireStreamWriter.EcritStreamWriter(ref message);
 
-                    // On cherche le mur feuilleté inférieur			
-                    if (RechercheMursFeuilletes(idMT, out couplesInterieurs))
+                    // On cherche le mur feuilleté inférieur (parmi les murs du document traité seulement)
+                    if (mur.Document.PathName == _documentLie.PathName && RechercheMursFeuilletes(idMT, out couplesInterieurs))
                     {
                         message += "\r\n\t\t\t\t Recherche de murs feuilletés en cours";
                         int feuillet = -1;
@@ -926,8 +929,9 @@ namespace PDV
                 bool filtreAngle = Math.Abs(angleLocLineBuff - angleLocLine) > UTILS.MesDonnees.angleTolerance;
                 bool filtrePI = Math.PI - angleLocLineBuff < UTILS.MesDonnees.angleTolerance && angleLocLine < UTILS.MesDonnees.angleTolerance;
                 bool filtre2PI = Math.PI - angleLocLine < UTILS.MesDonnees.angleTolerance && angleLocLineBuff < UTILS.MesDonnees.angleTolerance;
-                // A wall is skipped only when all three flags hold at the same time.
-                if (filtreAngle && filtrePI && filtre2PI)
+                // A wall is skipped when its angle differs, unless the two angles only lie on
+                // either side of the 0/π wrap.
+                if (filtreAngle && !filtrePI && !filtre2PI)
                 {
                     continue;
                 }
@@ -1378,9 +1382,10 @@ namespace PDV
 
                 // Tesselation du poly
                 Boucle boucSortie = new Boucle(new List<Coordonnee>());
-                // NTS coordinates repeat the first point at the end, so the loop has one duplicate
-                // vertex before simplification.
-                NetTopologySuite.Geometries.Coordinate[] contourAppartement = polyUnion.Coordinates;
+                // Only the outer ring is taken, not the holes the rooms may enclose. NTS coordinates
+                // repeat the first point at the end, so the loop has one duplicate vertex before
+                // simplification.
+                NetTopologySuite.Geometries.Coordinate[] contourAppartement = polyUnion.ExteriorRing.Coordinates;
 
                 foreach (NetTopologySuite.Geometries.Coordinate cord in contourAppartement)
                     boucSortie.listeSommets.Add(new Coordonnee(cord));
@@ -1432,23 +1437,24 @@ namespace PDV
 
                     buffTri.Add(id, distance);
 
-                    // Tri par distance
+                    // Tri par distance : chaque pièce entre une fois, devant la première plus lointaine, ou en dernier
                     if (bufferTri.Count() < 1)
+                    {
                         bufferTri.Add(id);
+                        continue;
+                    }
 
                     int length = bufferTri.Count();
-                    for (int j = 0; j < length; j++)
+                    bool insert = false;
+                    for (int j = 0; j < length && !insert; j++)
                     {
-                        bool insert = false;
-
                         if (distance < buffTri[bufferTri[j]])
                         {
                             bufferTri.Insert(j, id);
                             insert = true;
                         }
-
-                        if (insert == false) bufferTri.Add(id);
                     }
+                    if (insert == false) bufferTri.Add(id);
                 }
 
                 // Distance calculée par pièce et l'on prend la distance minimale (on suppose qu'il y aura un mur compris dans cette distance)
@@ -1536,6 +1542,9 @@ namespace PDV
                 // Cas des offsets faibles : on sauvegarde l'id
                 zonesAremplace.Add(idP);
             }
+            // La zone encore ouverte en fin de contour est gardée aussi
+            if (zonesAremplace.Count() > 0)
+                zonesSupprGaine.Add(zonesAremplace);
             // When the first run starts at index 0 and the last ends at the final index, the run
             // wraps around the start of the loop and the two are merged.
             if (zonesSupprGaine.Count() > 1 && zonesSupprGaine.First().Contains(0) && zonesSupprGaine.Last().Contains(contour.Count() - 1))
@@ -1960,15 +1969,18 @@ namespace PDV
                 zone.Add(iM2); // Ajout du segment M2 pour le traitement 
 
                 // Removes every run vertex plus the vertex after the run, highest index first,
-                // then puts the intersection where the run started.
+                // then puts the intersection where the run started, less the vertices removed
+                // before it when the run wraps past 0.
+                int retiresAvant = 0;
                 while (zone.Count() > 0)
                 {
                     int aSuppr = zone.Max();
                     boucFinale.listeSommets.RemoveAt(aSuppr);
                     zone.Remove(aSuppr);
+                    if (aSuppr < iM1) retiresAvant++;
                     message += String.Format(" {0}", aSuppr);
                 }
-                boucFinale.listeSommets.Insert(iM1, intersectionExt);
+                boucFinale.listeSommets.Insert(iM1 - retiresAvant, intersectionExt);
                 message += String.Format(" - intersection {0} ajoutée à la position {1}", intersectionExt, iM1);
                 message += " - Trim terminé.";
             }
@@ -2093,13 +2105,17 @@ namespace PDV
                     try
                     {
                         // The room is placed on the view's level at the stair point, so the point
-                        // must fall in an enclosed area.
-                        Room newRoom = _documentHote.Create.NewRoom(_vue.GenLevel, new UV(ptCorrect.X, ptCorrect.Y));
+                        // must fall in an enclosed area. The point is in the coordinates of the
+                        // stair's document and is taken into the host's.
+                        XYZ ptHote = _tfDocumentLie.OfPoint(ptCorrect);
+                        Room newRoom = _documentHote.Create.NewRoom(_vue.GenLevel, new UV(ptHote.X, ptHote.Y));
                         IList<BoundarySegment> segmentsInterieursRoom;
                         premiereFoisBoucle = ContourInterieurPiece(newRoom.Id, out segmentsInterieursRoom, true);
                         if (premiereFoisBoucle.aire > UTILS.MesDonnees.tolerance)
                             ok = true;
                         premiereFoisBoucle = ContourExterieurPiece(premiereFoisBoucle, segmentsInterieursRoom);
+                        // The loop goes back into the coordinates of the room loops it joins.
+                        premiereFoisBoucle = new Boucle(premiereFoisBoucle.listeSommets.Select(c => new Coordonnee(_tfDocumentLie.Inverse.OfPoint(c.ConvertitXYZ()))).ToList());
 
 
 

@@ -1,9 +1,9 @@
 // Remplaçant de l'API Revit (hôte absent de ces machines) : pièces, espaces et leurs étiquettes.
 // Une pièce porte ses boucles de contour ; chaque segment nomme le mur délimitant dont il longe le contour
 // (face ou bout, de préférence du même niveau), la ligne de séparation posée dessus, ou le mur d'un lien
-// délimitant (ElementId = l'occurrence du lien, LinkElementId = le mur dans le lien). Un espace porte en plus
-// le nom de sa zone.
-// Clés du modèle JSON : Room / Space "contour", Space "zone" ; RoomTag "piece" (et "lien" pour une pièce d'un lien),
+// délimitant (ElementId = l'occurrence du lien, LinkElementId = le mur dans le lien). Une pièce placée a un point
+// (celui du modèle, sinon le centre de son contour extérieur). Un espace porte en plus le nom de sa zone.
+// Clés du modèle JSON : Room / Space "contour", "point", Space "zone" ; RoomTag "piece" (et "lien" pour une pièce d'un lien),
 // "position" ; SpaceTag "espace", "position".
 using System;
 using System.Collections.Generic;
@@ -36,7 +36,18 @@ namespace Autodesk.Revit.DB
   public class SpatialElement : Element
   {
     internal List<CurveLoop> contour = new List<CurveLoop>();
+    internal XYZ point;
     public Level Level { get { return Document.GetElement(niveauId) as Level; } }
+    /// <summary>Le point où la pièce est posée ("point" dans le modèle, sinon le centre de son contour extérieur) ; une pièce non placée n'en a pas.</summary>
+    public override Location Location
+    {
+      get
+      {
+        if (point == null && contour.Count == 0) return null;
+        Func<BoundingBoxXYZ> boite = () => BoundingBoxXYZ.De(contour[0].Sommets());
+        return new LocationPoint(() => point ?? (boite().Min + boite().Max) / 2, p => { Modifie(); point = p; });
+      }
+    }
     public double Area { get { return contour.Count == 0 ? 0 : Math.Abs(contour[0].AireXY()) - contour.Skip(1).Sum(b => Math.Abs(b.AireXY())); } }
 
     public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)
@@ -66,7 +77,7 @@ namespace Autodesk.Revit.DB
     /// <summary>Le point (en plan) est-il dans la pièce ? Règle pair-impair sur toutes les boucles.</summary>
     internal bool Contient(XYZ p) { return contour.Aggregate(false, (dedans, b) => dedans ^ CurveLoop.Entoure(b.Sommets(), p.X, p.Y)); }
     public override BoundingBoxXYZ get_BoundingBox(View vue) { return BoundingBoxXYZ.De(contour.SelectMany(b => b.Sommets())); }
-    internal override void Lit(JObject o) { contour = Modele.Boucles(o["contour"]); }
+    internal override void Lit(JObject o) { contour = Modele.Boucles(o["contour"]); if (o["point"] != null) point = Modele.Point(o["point"]); }
   }
 
   /// <summary>Étiquette de pièce ou d'espace, posée en un point de la vue qui la possède ("position" dans le modèle).</summary>
