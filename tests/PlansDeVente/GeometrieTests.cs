@@ -1,4 +1,4 @@
-// Règles de géométrie des plans de vente : boucles de sommets, cotation d'une pièce.
+// Règles de géométrie des plans de vente : boucles de sommets, cotation d'une pièce, tracés de contrôle.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -60,5 +60,19 @@ public class GeometrieTests : EssaiPlansDeVente
     CotationPieces.TraceCotationsPiece(vue, doc, piece, cadre);
 
     Assert.Empty(new FilteredElementCollector(doc, vue.Id).OfClass(typeof(Dimension)));
+  }
+
+  [Fact]
+  public void Les_traces_de_controle_dessinent_boucles_segments_et_points_sans_le_style_de_ligne_attendu()
+  {
+    Ouvre();
+    var vue = (View)doc.GetElement(new ElementId(300));
+
+    Affichage.AfficheBoucle(doc, vue, BoucleDe(0, 0, 10, 0, 10, 10, 0, 10));
+    Affichage.AfficheBoucle(doc, vue, new List<Segment2D> { new Segment2D(new Coordonnee(0, 0), new Coordonnee(5, 0)), new Segment2D(new Coordonnee(5, 0), new Coordonnee(5, 5)) });
+    Affichage.AffichePoints(doc, vue, new List<Coordonnee> { new Coordonnee(3, 3) });
+
+    // quatre côtés, deux segments et les deux branches d'une croix
+    Assert.Equal(8, new FilteredElementCollector(doc, vue.Id).OfClass(typeof(DetailCurve)).Count());
   }
 }

@@ -47,7 +47,7 @@ namespace PDV
             filteredElementCollector.OfClass(typeof(GraphicsStyle));
 
             // When several graphics styles have this category name, the last one found wins; when
-            // none matches, the id stays null.
+            // none matches, the id stays null and the lines keep the default style.
             foreach (GraphicsStyle gs in filteredElementCollector)
             {
 
@@ -77,7 +77,8 @@ namespace PDV
                     if ((boucle.listeSommets[i] - boucle.listeSommets[j]).longueur < MesDonnees.tolerance) continue;
                     Line geomLine = Line.CreateBound(boucle.listeSommets[i].ConvertitXYZ(), boucle.listeSommets[j].ConvertitXYZ());
                     DetailCurve detailCurve = doc.Create.NewDetailCurve(vue, geomLine);
-                    detailCurve.LineStyle = doc.GetElement(lineStyleCurveId) as GraphicsStyle;
+                    if (lineStyleCurveId != null)
+                        detailCurve.LineStyle = doc.GetElement(lineStyleCurveId) as GraphicsStyle;
 
                     if (textNoteTypeId != null)
                     {
@@ -166,7 +167,8 @@ namespace PDV
                     if ((boucle[i].P0 - boucle[i].P1).longueur < MesDonnees.tolerance) continue;
                     Line geomLine = Line.CreateBound(boucle[i].P0.ConvertitXYZ(), boucle[i].P1.ConvertitXYZ());
                     DetailCurve detailCurve = doc.Create.NewDetailCurve(vue, geomLine);
-                    detailCurve.LineStyle = doc.GetElement(lineStyleCurveId) as GraphicsStyle;
+                    if (lineStyleCurveId != null)
+                        detailCurve.LineStyle = doc.GetElement(lineStyleCurveId) as GraphicsStyle;
 
                     if (textNoteTypeId != null)
                     {
@@ -247,9 +249,10 @@ namespace PDV
                     Line geomLine2 = ligne2.Convertit();
                     DetailCurve detailCurve1 = doc.Create.NewDetailCurve(vue, geomLine1);
                     DetailCurve detailCurve2 = doc.Create.NewDetailCurve(vue, geomLine2);
-                    // Only the first diagonal receives the line style; the second keeps the
-                    // default detail line style.
-                    detailCurve1.LineStyle = doc.GetElement(lineStyleCurveId) as GraphicsStyle;
+                    // Only the first diagonal receives the line style, when the document has it; the
+                    // second keeps the default detail line style.
+                    if (lineStyleCurveId != null)
+                        detailCurve1.LineStyle = doc.GetElement(lineStyleCurveId) as GraphicsStyle;
 
                     if (textNoteTypeId != null)
                     {
