@@ -255,7 +255,8 @@ namespace TorriDex
                         infosDebug += "\r\n\t\t --- Gestion des niveaux ---"; Dictionary<ElementId, ElementId> dictPortesLevel = XX_Utilitaires.DictionnairePortesNiveau(listePlansDupliquee, filtrePortesTemp, false);
                         infosDebug += "\r\n\t\t Dictionnaire réalisé, " + dictPortesLevel.Count().ToString() + " entrées trouvées.";
                         // on teste chaque porte pour voir si on doit poser une étiquette dessus dans cette vue (on itere sur doors et non levels)
-                        foreach (Element element in filtrePortesTemp)
+                        // (sur la liste des portes : le collecteur ne se parcourt plus une fois une étiquette créée)
+                        foreach (Element element in filtrePortesTemp.ToElements())
                         {
                             // A level id of -1 means the door could not be matched to a plan; the
                             // last test keeps only doors whose mapped plan is the view being

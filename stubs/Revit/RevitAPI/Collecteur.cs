@@ -34,9 +34,16 @@ namespace Autodesk.Revit.DB
     public IList<Element> ToElements() { return this.ToList(); }
     public ICollection<ElementId> ToElementIds() { return this.Select(e => e.Id).ToList(); }
     public int GetElementCount() { return this.Count(); }
+    /// <summary>Comme dans Revit, un élément ajouté ou supprimé pendant le parcours l'arrête au suivant.</summary>
     public IEnumerator<Element> GetEnumerator()
     {
-      return document.elements.Values.ToList().Where(e => filtres.All(f => f(e))).GetEnumerator();
+      int version = document.versionTable;
+      foreach (var e in document.elements.Values.ToList().Where(e => filtres.All(f => f(e))))
+      {
+        if (document.versionTable != version)
+          throw new InvalidOperationException("Le parcours ne peut continuer : des éléments du document ont été ajoutés ou supprimés.");
+        yield return e;
+      }
     }
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
   }

@@ -16,6 +16,8 @@ namespace Autodesk.Revit.DB
     internal int prochainId = 1;
     internal string baseUniqueId;
     internal int transactionsOuvertes;
+    // Compte les ajouts et suppressions d'éléments : un collecteur parcouru pendant l'un d'eux s'arrête.
+    internal int versionTable;
     internal string dossierModele = "";
     internal View vueActive;
     internal List<ElementId> selection = new List<ElementId>();
@@ -64,6 +66,7 @@ namespace Autodesk.Revit.DB
     {
       if (id <= 0) id = prochainId;
       prochainId = Math.Max(prochainId, id + 1);
+      versionTable++;
       element.Document = this;
       element.Id = new ElementId(id);
       if (element.uniqueId == null) element.uniqueId = baseUniqueId + "-" + id.ToString("x8");
@@ -91,6 +94,7 @@ namespace Autodesk.Revit.DB
     {
       if (e == null || !elements.ContainsKey(e.Id.IntegerValue)) return;
       elements.Remove(e.Id.IntegerValue);
+      versionTable++;
       supprimes.Add(e.Id);
       // ce qui dépend de l'élément (vue propriétaire, hôte, type) part avec lui
       foreach (var dependant in elements.Values.Where(d => d.DependDe(e.Id)).ToList()) Supprime(dependant, supprimes);
@@ -134,6 +138,7 @@ namespace Autodesk.Revit.DB
     }
     internal void Restaure(Etat etat)
     {
+      versionTable++;
       elements.Clear();
       foreach (var kv in etat.elements)
       {
