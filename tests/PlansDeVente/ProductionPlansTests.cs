@@ -161,6 +161,11 @@ public class ProductionPlansTests : EssaiPlansDeVente, IDisposable
     Assert.Equal(new[] { 10.0, 20.0 }, cotes[0].Select(c => Math.Round(c.Value.Value, 6)).OrderBy(x => x));
     Assert.All(cotes[0], c => Assert.True(DansLeCadrage(plans[0], c.get_BoundingBox(plans[0]))));
     Assert.Equal(new[] { 20.0, 20.0 }, cotes[1].Select(c => Math.Round(c.Value.Value, 6)));
+
+    // le nettoyage d'une vue en retire toutes les cotes
+    GLOBAL.docSource = doc;
+    CotationPieces.CleanCotationPiece(plans[1]);
+    Assert.Empty(new FilteredElementCollector(doc, plans[1].Id).OfClass(typeof(Dimension)));
   }
 
   [Fact]

@@ -358,7 +358,7 @@ namespace PDV
                                     // Every filled region in the locator view is removed before
                                     // the new one is created, so a rerun replaces the outline
                                     // instead of stacking regions.
-                                    foreach (Element el in filledRegionsIst)
+                                    foreach (Element el in filledRegionsIst.ToElements())
                                     {
                                         documentHote.Delete(el.Id);
                                     }

@@ -364,7 +364,7 @@ namespace PDV
                         GestionnaireStreamWriter.EcritStreamWriter("\n\t\t- Création de la zone remplie de repérage.");
 
                         //si il y a déjà des regions applique dans la vue, on les supprime
-                        foreach (Element el in fecRepereTemp)
+                        foreach (Element el in fecRepereTemp.ToElements())
                         {
                             // Deleting the old regions first keeps the view to a single region
                             // when the command is run again.
