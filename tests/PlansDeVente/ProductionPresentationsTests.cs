@@ -121,6 +121,25 @@ public class ProductionPresentationsTests : EssaiPlansDeVente
     Assert.Equal(new[] { "V-A01", "V-A02", "V-A02_1" }, Feuilles().Select(f => f.SheetNumber));
     // l'ancienne nomenclature part avec l'ancienne feuille
     Assert.Single(new FilteredElementCollector(doc).OfClass(typeof(ViewSchedule)).Where(s => s.Name.StartsWith("PDV_A01")));
+
+    // la nomenclature de A01 coupée en deux morceaux sur sa feuille : la suppression échoue, la feuille est gardée
+    // entière et aucune transaction ne reste ouverte ; A02 a toujours la sienne refaite
+    var a01 = Feuilles()[0];
+    var a02 = Feuilles()[2].Id;
+    using (var t = new Transaction(doc, "nomenclature coupée"))
+    {
+      t.Start();
+      ScheduleSheetInstance.Create(doc, a01.Id, Sur<ScheduleSheetInstance>(a01).Single().ScheduleId, new XYZ(0.2, 0.3, 0));
+      t.Commit();
+    }
+    Revit.Messages.Clear();
+    Assert.True(Presentations(new string[0], new[] { "A01", "A02" }, f => { }));
+    Assert.Contains(Revit.Messages, m => m.Contains(GLOBAL.Langue["W_recrer_F_1"][GLOBAL.Language] + "V-A01"));
+    Assert.False(doc.IsModifiable);
+    Assert.Equal(a01.Id, Feuilles()[0].Id);
+    Assert.Equal(2, Sur<ScheduleSheetInstance>(a01).Count);
+    Assert.Null(doc.GetElement(a02));
+    Assert.Equal(new[] { "V-A01", "V-A02", "V-A02_1" }, Feuilles().Select(f => f.SheetNumber));
   }
 
   [Fact]
